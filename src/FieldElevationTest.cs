@@ -22,10 +22,10 @@ public class FieldElevationTest : MonoBehaviour {
 		
 		float height = 0;
 		
-		if (field.foliage_type[Mathf.RoundToInt(sphere.position.x),Mathf.RoundToInt(sphere.position.z)] == FieldController.CropType.Empty) {
+		if (field.foliage_type[Mathf.RoundToInt(sphere.position.x),Mathf.RoundToInt(sphere.position.z)] == FieldController.CropType.none) {
 			RaycastHit hitinfo;
 			
-			if (field.growth_data[Mathf.RoundToInt(sphere.position.x), Mathf.RoundToInt(sphere.position.z), (int)FieldController.GrowthData.Ground_Type] == (int)FieldController.GroundTypes.Grass) {
+			if (field.growth_data[Mathf.RoundToInt(sphere.position.x), Mathf.RoundToInt(sphere.position.z), 6] == 2) {
 				
 				if (Physics.Raycast(sphere.position+Vector3.up*100, Vector3.down, out hitinfo, 1000, 1 << 8) && hitinfo.collider != null) {
 					height = hitinfo.point.y;

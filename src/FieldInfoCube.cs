@@ -66,7 +66,7 @@ public class FieldInfoCube : MonoBehaviour {
 			if (entire_field) {
 				for (int j = 0;j<=255;j++) {
 					for (int i = 0;i<=255;i++) {
-						if (FC.growth_data[j,i,(int)FieldController.GrowthData.Ground_Type] == (int)FieldController.GroundTypes.Grass) {
+						if (FC.growth_data[j,i,6] == 2) {
 							FC.foliage_type[j,i] = cropType_change;
 							
 							FC.growth_data[j,i,0] = growth_time_change;

@@ -1,8 +1,6 @@
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
 using System;
 using UnityStandardAssets.CrossPlatformInput;
 

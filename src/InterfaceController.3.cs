@@ -389,7 +389,7 @@ public partial class InterfaceController : MonoBehaviour
 
     public Transform FindHomeLotSpace()
     {
-        foreach (var transform in LC.homeLotSpaces)
+        foreach (Transform transform in LC.homeLotSpaces)
         {
             if (!Physics.CheckBox(transform.position + Vector3.up * 1.5f, new Vector3(5f, 1f, 5f), Quaternion.identity))
             {
@@ -614,7 +614,7 @@ public partial class InterfaceController : MonoBehaviour
             {
                 menu_animal_value_icon.sprite = milk_sprite;
             }
-            else if (animal_list[i].animal_type == Animal.AnimalType.hog)
+            else if (animal_list[i].animal_type == Animal.AnimalType.pig)
             {
                 menu_animal_row_header_text.text += " [Barn" + (animal_list[i].barn_number + 1) + "]";
                 menu_animal_value_icon.sprite = weight_sprite;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -151,7 +150,7 @@ public partial class InterfaceController : MonoBehaviour
 		{
 			if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count > 0)
 			{
-				if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals [0].animal_type == Animal.AnimalType.marsh_pig)
+				if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals [0].animal_type == Animal.AnimalType.pig)
 				{
 					loading_menu_animal_capacity.text = LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count + "/" + (LC.current_vehicle.connected_implement.max_animals * 3);
 				}
@@ -250,7 +249,7 @@ public partial class InterfaceController : MonoBehaviour
 				loading_menu_animal_pic_icon.sprite = dairy_cow_sprite;
 				loading_menu_animal_value_icon.sprite = milk_sprite;
 			}
-			else if(sorted [i].animal_type == Animal.AnimalType.marsh_pig)
+			else if(sorted [i].animal_type == Animal.AnimalType.pig)
 			{
 				loading_menu_animal_pic_icon.sprite = pig_sprite;
 				if(loading_animals && !dealer)
@@ -327,7 +326,7 @@ public partial class InterfaceController : MonoBehaviour
 
 		if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count > 0)
 		{
-			if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals [0].animal_type == Animal.AnimalType.marsh_pig)
+			if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals [0].animal_type == Animal.AnimalType.pig)
 			{
 				source = 1;
 			}
@@ -361,7 +360,7 @@ public partial class InterfaceController : MonoBehaviour
 			else
 			{
 				animal = LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Find(x => x.animal_id.Contains(id));
-				if(LC.HBC.is_purchased && animal != null && animal.animal_type == Animal.AnimalType.marsh_pig && LC.HBC.hogs.Count(x => x.barn_number == loading_menu_animals_area_selection) < 1000)
+				if(LC.HBC.is_purchased && animal != null && animal.animal_type == Animal.AnimalType.pig && LC.HBC.hogs.Count(x => x.barn_number == loading_menu_animals_area_selection) < 1000)
 				{
 					animal.barn_number = loading_menu_animals_area_selection;
 					LC.HBC.hogs.Add (animal);
@@ -463,7 +462,7 @@ public partial class InterfaceController : MonoBehaviour
 				animal = LC.LYC.lyc_animals.Find(x => x.animal_id.Contains(id));
 				if(animal != null)
 				{
-					if(source == 0 || (source == 1 && animal.animal_type == Animal.AnimalType.marsh_pig) || (source == 2 && animal.animal_type != Animal.AnimalType.marsh_pig))
+					if(source == 0 || (source == 1 && animal.animal_type == Animal.AnimalType.pig) || (source == 2 && animal.animal_type != Animal.AnimalType.pig))
 					{
 						if(LC.LYC.BuyAnimal (animal))
 						{

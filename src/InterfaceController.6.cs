@@ -606,7 +606,7 @@ public partial class InterfaceController : MonoBehaviour {
 				Application.OpenURL("market://details?id=com.fenmedex.pullingusa2");
 			} else if (LC.build_platform == LevelController.BuildPlatform.Amazon){
 				Application.OpenURL("amzn://apps/android?p=com.fenmedex.pullingusa2");
-			} else if (LC.build_platform == LevelController.BuildPlatform.IOS){
+			} else if (LC.build_platform == LevelController.BuildPlatform.Apple){
 				Application.OpenURL("itms-apps://itunes.apple.com/us/app/id0000000000");
 			}
 		}
