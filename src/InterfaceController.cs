@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
-using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
-using Stores;
 
 public partial class InterfaceController : MonoBehaviour
 {
@@ -74,6 +72,7 @@ public partial class InterfaceController : MonoBehaviour
 
     public Dictionary<string, string> message_array_messages = new Dictionary<string, string>();
     public Dictionary<string, float> message_array_times = new Dictionary<string, float>();
+    private List<string> message_order = new List<string>();
 
     //input widgets
     public GameObject tiltInput, sliderSteering;
@@ -188,6 +187,8 @@ public partial class InterfaceController : MonoBehaviour
     loading_menu_animal_value_icon;
     private int loading_menu_animals_area_selection;
     private int loading_menu_animals_sort;
+    private TrailerController load_trigger_TC;
+    private int load_trigger_area;
     private bool loading_animals = true;
 
     //map
@@ -396,5 +397,201 @@ public partial class InterfaceController : MonoBehaviour
             HostGameNameInput.text = PlayerPrefs.GetString("PlayerName");
             JoinGameNameInput.text = PlayerPrefs.GetString("PlayerName");
         }
+    }
+
+    void Update()
+    {
+        //messages, oldest first, each shown for its time
+        foreach (string id in message_array_messages.Keys)
+        {
+            if (!message_order.Contains(id))
+            {
+                message_order.Add(id);
+            }
+        }
+        MessagePanel.gameObject.SetActive(message_order.Count > 0);
+        if (message_order.Count > 0)
+        {
+            MessagePanelText.text = message_array_messages[message_order[0]];
+            message_array_times[message_order[0]] -= Time.deltaTime;
+            if (message_array_times[message_order[0]] <= 0f)
+            {
+                message_array_messages.Remove(message_order[0]);
+                message_array_times.Remove(message_order[0]);
+                message_order.RemoveAt(0);
+            }
+        }
+
+        if (!LC.game_loaded || choose_tractor_panel.activeSelf)
+        {
+            return;
+        }
+
+        VehicleController vehicle = LC.is_driving ? LC.current_vehicle : null;
+        bool driving = vehicle != null;
+        ImplementController implement = driving ? vehicle.connected_implement : null;
+        ImplementController loader_implement = driving && vehicle.loader_attached ? vehicle.LoaderControls.connected_implement : null;
+        ImplementController fh_implement = driving ? vehicle.fh_connected_implement : null;
+
+        //header
+        PlayerHeaderPanel.SetActive(!driving);
+        VehicleHeaderPanel.SetActive(driving);
+        header_money_text.text = "$" + FormatNumber(LC.PlayerMoney);
+        header_clock_text.text = LC.weather.hourCounter.ToString("00") + ":" + LC.weather.minuteCounter.ToString("00");
+        header_day_text.text = LC.weather.MonthNames[LC.weather.monthCounter - 1].Substring(0, 3) + " " + LC.weather.dayCounter;
+        int[,] weather_today = LC.weather.UWF.GetWeatherThree();
+        header_weather_icon_1.sprite = GetWeatherSprite(weather_today[0, 0]);
+        header_weather_icon_2.sprite = GetWeatherSprite(weather_today[0, 1]);
+        if (driving)
+        {
+            header_fuel_text.text = ((100f * vehicle.fuel_level) / vehicle.max_fuel_level).ToString("0") + "%";
+            header_speed_text.text = (Mathf.Abs(vehicle.VP.velMag) * 2.237f).ToString("0") + " MPH";
+            int storage = 0, max_storage = 0;
+            float moisture = 0f;
+            FieldController.CropType crop = FieldController.CropType.none;
+            if (vehicle.max_storage > 0)
+            {
+                storage = vehicle.storage;
+                max_storage = vehicle.max_storage;
+                moisture = vehicle.moisture_level;
+                crop = vehicle.crop_type;
+            }
+            else if (implement != null && implement.max_storage > 0)
+            {
+                storage = implement.storage;
+                max_storage = implement.max_storage;
+                moisture = implement.moisture_level;
+                crop = implement.crop_type;
+            }
+            header_storage_text.text = max_storage > 0 ? ((100f * storage) / max_storage).ToString("0") + "%" : string.Empty;
+            header_moisture_text.text = moisture > 0.1f ? moisture.ToString("0") + "%" : string.Empty;
+            header_storage_icon.sprite = storage > 0 ? GetStorageSprite(crop) : default_storage_icon;
+        }
+
+        //buttons on foot
+        ShowButton(buttonEnterVehicle, labelEnterVehicle, !driving && LC.nearby_vehicle != null);
+        ShowButton(buttonTowRope, labelTowRope, LC.show_connect_rope || LC.show_disconnect_rope);
+        ShowButton(buttonGardenHose, labelGardenHose, !driving && LC.show_hydrants);
+        ShowButton(buttonChainsaw, labelChainsaw, !driving && LC.near_tree);
+        ShowButton(buttonDealershipPanel, lebelDealershipPanel, LC.DLC.showDealershipButton);
+        buttonEnterStand.SetActive(!driving && LC.next_to_stand);
+        buttonHarvestDeer.SetActive(!driving && LC.next_to_deer);
+
+        //buttons while driving
+        ShowButton(buttonConnectImplement, labelConnectImplement, driving && vehicle.nearby_implement != null);
+        buttonDisconnectImplement.SetActive(implement != null || fh_implement != null || loader_implement != null);
+        ShowButton(buttonRaiseLower, labelRaiseImplement, driving && (vehicle.show_raise || (implement != null && implement.show_raise)));
+        ShowButton(buttonFoldUnfold, labelFoldImplement, driving && (vehicle.show_fold || (implement != null && implement.show_fold)));
+        ShowButton(buttonActivate, labelActivateImplement, driving && (vehicle.show_activate || (implement != null && implement.show_activate) || (loader_implement != null && loader_implement.show_activate) || (fh_implement != null && fh_implement.show_activate)));
+        buttonActivateIndicator.gameObject.SetActive((implement != null && implement.is_active) || (loader_implement != null && loader_implement.is_active) || (fh_implement != null && fh_implement.is_active));
+        ShowButton(buttonMarkers, labelMarkers, implement != null && implement.show_planter_marker);
+        ShowButton(buttonAuger, labelAuger, driving && vehicle.show_auger_fold);
+        ShowButton(buttonLoaderGrapple, labelLoaderGrapple, (implement != null && implement.show_loader_grapple) || (loader_implement != null && loader_implement.show_loader_grapple));
+        ShowButton(buttonHireWorker, labelHireWorker, driving && vehicle.show_hire_worker);
+        ShowButton(buttonConnectSecondHitch, labelAttachSecondHitch, implement != null && implement.nearby_trailer != null);
+        buttonDisconnectSecondHitch.SetActive(implement != null && implement.connected_trailer != null);
+        ShowButton(buttonAttachTrailer, labelAttachTrailer, driving && (vehicle.show_trailer_attach || vehicle.is_attached_trailer));
+        ShowButton(buttonFillPlanter, labelFillPlanter, driving && (LC.show_fill_planter || (implement != null && implement.show_planter_fill)));
+        ShowButton(buttonChangeSeed, labelChangeSeed, driving && (LC.show_fill_planter || (implement != null && implement.show_planter_fill)));
+        ShowButton(buttonFillFertilizer, labelFillFertilizer, driving && LC.show_fill_fertilizer);
+        ShowButton(buttonRefillFuel, labelRefillFuel, driving && LC.show_fuel);
+        ShowButton(buttonAttachDetachObject, labelAttachDetachObject, (implement != null && implement.show_attach_object) || (loader_implement != null && loader_implement.show_attach_object));
+        buttonAttachedIndicator.gameObject.SetActive((implement != null && implement.attached_PVs.Count > 0) || (loader_implement != null && loader_implement.attached_PVs.Count > 0));
+        ShowButton(buttonAttachDetachObjectRear, labelAttachDetachObjectRear, (implement != null && implement.show_attach_object_rear) || (loader_implement != null && loader_implement.show_attach_object_rear));
+        buttonGPS.SetActive(driving && vehicle.FC != null);
+
+        //livestock trailer standing in a pen's load trigger
+        bool show_load = false;
+        if (implement != null && implement.TC != null)
+        {
+            if (LC.HBC.TC == implement.TC)
+            {
+                show_load = true;
+                loading_menu_animals_area_selection = LC.HBC.show_load_trigger0 ? 0 : 1;
+            }
+            else if (LC.BC.TC == implement.TC)
+            {
+                show_load = true;
+                loading_menu_animals_area_selection = LC.BC.show_load_trigger0 ? 5 : (LC.BC.show_load_trigger1 ? 6 : 7);
+            }
+            else if (load_trigger_TC == implement.TC)
+            {
+                show_load = true;
+                loading_menu_animals_area_selection = load_trigger_area;
+            }
+        }
+        load_trigger_TC = null;
+        ShowButton(buttonLoadLivestock, labelLoadLivestock, show_load);
+
+        //purchase marker of a field or building
+        PurchaseFieldIndex = -1;
+        PurchaseBuildingIndex = -1;
+        float purchase_price = 0f;
+        if (!driving)
+        {
+            for (int i = 0; i < LC.FieldControllers.Length; i++)
+            {
+                if (LC.FieldControllers[i] != null && !LC.FieldControllers[i].is_purchased && LC.FieldControllers[i].purchase_transform != null && Vector3.Distance(LC.Player.transform.position, LC.FieldControllers[i].purchase_transform.position) < 3f)
+                {
+                    PurchaseFieldIndex = i;
+                    purchase_price = LC.FieldControllers[i].purchase_price;
+                }
+            }
+            if (!LC.DFC.is_purchased && Vector3.Distance(LC.Player.transform.position, LC.DFC.purchase_transform.position) < 3f)
+            {
+                PurchaseBuildingIndex = 0;
+                purchase_price = LC.DFC.purchase_price;
+            }
+            else if (!LC.HBC.is_purchased && Vector3.Distance(LC.Player.transform.position, LC.HBC.purchase_transform.position) < 3f)
+            {
+                PurchaseBuildingIndex = 1;
+                purchase_price = LC.HBC.purchase_price;
+            }
+            else if (!LC.FLC.is_purchased && Vector3.Distance(LC.Player.transform.position, LC.FLC.purchase_transform.position) < 3f)
+            {
+                PurchaseBuildingIndex = 2;
+                purchase_price = LC.FLC.purchase_price;
+            }
+        }
+        PurchaseFieldBuildingButton.SetActive(PurchaseFieldIndex >= 0 || PurchaseBuildingIndex >= 0);
+        PurchaseFieldBuildingButtonText.text = "Purchase $" + purchase_price.ToString("N0");
+    }
+
+    //a livestock trailer in the load trigger of the dairy, a feedlot or the dealer, this frame
+    public void LoadTriggerStay(TrailerController TC, int area)
+    {
+        load_trigger_TC = TC;
+        load_trigger_area = area;
+    }
+
+    void ShowButton(GameObject button, GameObject label, bool show)
+    {
+        button.SetActive(show);
+        label.SetActive(show);
+    }
+
+    Sprite GetStorageSprite(FieldController.CropType crop)
+    {
+        if (crop == FieldController.CropType.corn)
+        {
+            return corn_icon;
+        }
+        else if (crop == FieldController.CropType.wheat)
+        {
+            return wheat_icon;
+        }
+        else if (crop == FieldController.CropType.soybeans)
+        {
+            return soybeans_icon;
+        }
+        else if (crop == FieldController.CropType.barley)
+        {
+            return barley_icon;
+        }
+        else if (crop == FieldController.CropType.silage || crop == FieldController.CropType.hay)
+        {
+            return haysilage_icon;
+        }
+        return default_storage_icon;
     }
 }

@@ -589,7 +589,7 @@ public class LevelController : MonoBehaviour {
 	
 	public bool SubtractMoney(float amount) {
 		//Subtracts, but maybe opposite, negative number is possible
-		PlayerMoney += amount;
+		PlayerMoney -= amount;
 		return true;
 	}
 	
@@ -708,7 +708,7 @@ public class LevelController : MonoBehaviour {
         }
 		//collision detection ends
 		
-		Player.transform.eulerAngles = new Vector3(0, current_vehicle.transform.rotation.y, 0);
+		Player.transform.eulerAngles = new Vector3(0, current_vehicle.transform.eulerAngles.y, 0);
 		
 		current_vehicle = null;
 		is_driving = false;

@@ -354,7 +354,7 @@ public class VehicleController : MonoBehaviour {
 			}
 			if(connected_implement != null && HJ != null){
 				for(int i = 0; i < hitches.Length; i++){
-					if(hitch_types[i] == ImplementController.HitchType.threept_2 || hitch_types[i] == ImplementController.HitchType.threept_2){
+					if(hitch_types[i] == ImplementController.HitchType.threept_2 || hitch_types[i] == ImplementController.HitchType.threept_3){
 						HJ.anchor = transform.InverseTransformPoint(hitches[i].position);
 					}
 				}
@@ -403,10 +403,11 @@ public class VehicleController : MonoBehaviour {
 					}
 				}else if(VT == VehicleType.tractor && threept_top_base != null){
 					show_raise = true;
-					if(connected_implement != null && connected_implement.hitch_type == ImplementController.HitchType.tractor){
+					if(connected_implement != null && connected_implement.hitch_type == ImplementController.HitchType.tongue){
 						show_raise = false;
 					}
 				}
+				show_trailer_attach = nearby_trailer != null && (connected_implement == null || connected_implement.gameObject != nearby_trailer);
 				if(is_towed){
 					FAI.enabled = false;
 					FAI.is_towed = true;
@@ -900,7 +901,7 @@ public class VehicleController : MonoBehaviour {
 		}
 		Transform hitch = hitches[index];
 		
-		if(hitch_types[index] == ImplementController.HitchType.tractor || hitch_types[index] == ImplementController.HitchType.semi || hitch_types[index] == ImplementController.HitchType.gooseneck || hitch_types[index] == ImplementController.HitchType.sled_hitch){
+		if(hitch_types[index] == ImplementController.HitchType.tongue || hitch_types[index] == ImplementController.HitchType.semi || hitch_types[index] == ImplementController.HitchType.gooseneck || hitch_types[index] == ImplementController.HitchType.sled_hitch){
 			CJ = gameObject.AddComponent<ConfigurableJoint>();
 			CJ.anchor = transform.InverseTransformPoint (hitch.position);
 			CJ.autoConfigureConnectedAnchor = true;
