@@ -1,0 +1,63 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
+using Xunit;
+
+// The engine is static: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	// Each test gets a fresh data folder and the host's own scene, and drives it with the host's typed lines.
+	public abstract class HostTest : IDisposable
+	{
+		protected readonly string Data = Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N"));
+
+		protected HostTest()
+		{
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			Start();
+		}
+
+		// a new start of the player on the same data folder (what a new process starts from)
+		protected void Start()
+		{
+			PhotonNetwork.offlineMode = false;
+			foreach (string axis in new[] { "Horizontal", "Vertical", "Throttle", "Brake", "Steering", "Mouse X", "Mouse Y" }) {
+				CrossPlatformInputManager.SetAxis(axis, 0);
+			}
+			Shell.Start(Data);
+		}
+
+		// typed lines; returns what they printed
+		protected string Run(params string[] lines)
+		{
+			return string.Concat(lines.Select(Shell.Run));
+		}
+
+		protected string Print(string path)
+		{
+			string s = Shell.Run("print " + path).Trim();
+			Assert.False(s.StartsWith("error:"), s);
+			return s;
+		}
+
+		protected float Number(string path)
+		{
+			return float.Parse(Print(path), CultureInfo.InvariantCulture);
+		}
+
+		public void Dispose()
+		{
+			Engine.Clear();
+			try {
+				Directory.Delete(Data, true);
+			} catch (IOException) {
+			}
+		}
+	}
+}
