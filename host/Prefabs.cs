@@ -226,8 +226,14 @@ public static class Prefabs
 		hc.working_width = width;
 		hc.triggers = new Collider[] { Zone(hc.transform, "Cutter", 0, 0.5f, 0.5f, width, 1, 1) };
 		hc.auger = Pt(hc, "Auger", 0, 0.6f, 0);
-		hc.base_position = new[] { Pt(hc, "SkidLeft", -width / 2, 0.3f, 0.8f), Pt(hc, "SkidMiddle", 0, 0.3f, 0.8f), Pt(hc, "SkidRight", width / 2, 0.3f, 0.8f) };
+		hc.base_position = Skids(hc, width);
 		return hc;
+	}
+
+	// the points a header keeps just above the ground
+	static Transform[] Skids(Component header, float width)
+	{
+		return new[] { Pt(header, "SkidLeft", -width / 2, 0.3f, 0.8f), Pt(header, "SkidMiddle", 0, 0.3f, 0.8f), Pt(header, "SkidRight", width / 2, 0.3f, 0.8f) };
 	}
 
 	static void Cultivator(string path, string name, int cost, float x, float z, float width)
@@ -305,18 +311,17 @@ public static class Prefabs
 		pickup.is_hay_pickup = true;
 		foreach (HayEquipmentController fh in new[] { corn, pickup }) {
 			fh.equipment_type = ET.harvester;
-			fh.triggers = new Collider[] { Zone(fh.transform, "Cutter", 0, 0.5f, 0.5f, fh.working_width, 1, 1) };
-			fh.base_position = new[] { Pt(fh, "SkidLeft", -fh.working_width / 2, 0.3f, 0.8f), Pt(fh, "SkidMiddle", 0, 0.3f, 0.8f), Pt(fh, "SkidRight", fh.working_width / 2, 0.3f, 0.8f) };
+			fh.base_position = Skids(fh, fh.working_width);
 		}
 	}
 
-	// a hay tool working the width given under one trigger (none for 0: the rake and the spear have their own)
+	// a hay tool working the width given under one trigger at its front (none for 0: the rake and the spear have their own)
 	static HayEquipmentController Hay(string path, string name, int cost, HayEquipmentController.HayEquipmentType type, HT hitch, float w, float l, float width)
 	{
 		HayEquipmentController he = Implement<HayEquipmentController>(path, name, cost, ET.mower, hitch, 0, 0, w, 1.5f, l, 1.5f);
 		he.hay_equipment_type = type;
 		he.working_width = width;
-		if (width > 0 && hitch != HT.forage_harvester) {
+		if (width > 0) {
 			he.triggers = new Collider[] { Zone(he.transform, "Pickup", 0, 0.3f, l / 2 - 0.5f, width, 1, 1) };
 		}
 		return he;
