@@ -213,7 +213,7 @@ namespace UnityEngine
 			{
 				try
 				{
-					using (HttpResponseMessage r = await s_http.GetAsync(url))
+					using (HttpResponseMessage r = await s_http.GetAsync(Engine.WebServer + new Uri(url).PathAndQuery))
 					{
 						m_bytes = await r.Content.ReadAsByteArrayAsync();
 						if (!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;

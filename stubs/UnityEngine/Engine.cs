@@ -14,6 +14,8 @@ namespace UnityEngine
 		public static string DataPath { get { return s_dataPath; } set { s_dataPath = value; PlayerPrefs.Reset(); } }
 		public static string ResourcesPath = Path.Combine(Directory.GetCurrentDirectory(), "Resources");
 		public static TextWriter Out = Console.Out;
+		// WWW sends every request here, with the URL's path and query: no outside server is called (port 9: nothing listens)
+		public static string WebServer = "http://localhost:9";
 		public static bool QuitRequested;
 		public static Action<int> SceneLoader;
 

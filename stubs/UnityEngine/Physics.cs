@@ -31,7 +31,12 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity, angularVelocity;
+		internal Vector3 m_velocity, m_angularVelocity;
+		// the velocity a script set since the last physics step (its drive), if any: a jointed group goes with such a body
+		internal Vector3 m_drive;
+		internal bool m_driven;
+		public Vector3 velocity { get { return m_velocity; } set { m_velocity = m_drive = value; m_driven = true; } }
+		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 		public float mass = 1f, drag, angularDrag = 0.05f;
 		public bool useGravity = true, isKinematic;
 		public RigidbodyConstraints constraints;
@@ -44,7 +49,7 @@ namespace UnityEngine
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 p) { transform.position = p; }
 		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void Sleep() { m_sleeping = true; velocity = angularVelocity = Vector3.zero; }
+		public void Sleep() { m_sleeping = true; m_velocity = m_angularVelocity = Vector3.zero; }
 		public void WakeUp() { m_sleeping = false; }
 		public bool IsSleeping() => m_sleeping;
 
@@ -56,8 +61,8 @@ namespace UnityEngine
 			{
 				case ForceMode.Force: m_force += f / mass; break;
 				case ForceMode.Acceleration: m_force += f; break;
-				case ForceMode.Impulse: velocity += f / mass; break;
-				case ForceMode.VelocityChange: velocity += f; break;
+				case ForceMode.Impulse: m_velocity += f / mass; break;
+				case ForceMode.VelocityChange: m_velocity += f; break;
 			}
 		}
 		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(f), mode); }
@@ -69,8 +74,8 @@ namespace UnityEngine
 			{
 				case ForceMode.Force: m_torque += t / mass; break;
 				case ForceMode.Acceleration: m_torque += t; break;
-				case ForceMode.Impulse: angularVelocity += t / mass; break;
-				case ForceMode.VelocityChange: angularVelocity += t; break;
+				case ForceMode.Impulse: m_angularVelocity += t / mass; break;
+				case ForceMode.VelocityChange: m_angularVelocity += t; break;
 			}
 		}
 		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(t), mode); }
@@ -82,7 +87,7 @@ namespace UnityEngine
 		internal void Integrate(float dt, List<Collider> all, Bounds[] bounds, Rigidbody[] owners)
 		{
 			if (isKinematic || m_sleeping) { m_force = m_torque = Vector3.zero; return; }
-			Vector3 v = velocity + m_force * dt, w = angularVelocity + m_torque * dt;
+			Vector3 v = m_velocity + m_force * dt, w = m_angularVelocity + m_torque * dt;
 			if (useGravity) v += Physics.gravity * dt;
 			v *= Mathf.Clamp01(1f - drag * dt);
 			w *= Mathf.Clamp01(1f - angularDrag * dt);
@@ -91,9 +96,9 @@ namespace UnityEngine
 			w = Freeze(w, constraints, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
 			bool pushed = m_force != Vector3.zero || m_torque != Vector3.zero;
 			m_force = m_torque = Vector3.zero;
-			if (v.sqrMagnitude == 0 && w.sqrMagnitude == 0) { velocity = v; angularVelocity = w; return; }
+			if (v.sqrMagnitude == 0 && w.sqrMagnitude == 0) { m_velocity = v; m_angularVelocity = w; return; }
 			// a body resting on its ground with nothing acting on it is looked at again every 10th step only
-			if (m_restSteps > 0 && !pushed && velocity == Vector3.zero && angularVelocity == Vector3.zero && transform.position == m_restPos && m_restSteps++ % 10 != 0) return;
+			if (m_restSteps > 0 && !pushed && m_velocity == Vector3.zero && m_angularVelocity == Vector3.zero && transform.position == m_restPos && m_restSteps++ % 10 != 0) return;
 			var own = new List<Collider>();
 			for (int i = 0; i < all.Count; i++) if (ReferenceEquals(owners[i], this) && !all[i].isTrigger) own.Add(all[i]);
 			float ground = float.NegativeInfinity;
@@ -124,8 +129,8 @@ namespace UnityEngine
 			}
 			if (v == Vector3.zero && w == Vector3.zero && useGravity) { if (m_restSteps == 0) m_restSteps = 1; m_restPos = t.position; }
 			else m_restSteps = 0;
-			velocity = v;
-			angularVelocity = w;
+			m_velocity = v;
+			m_angularVelocity = w;
 		}
 
 		Bounds OwnBounds(List<Collider> own)
@@ -258,64 +263,85 @@ namespace UnityEngine
 			List<Collider> cols = LiveColliders();
 			Bounds[] bounds = cols.ConvertAll(c => c.bounds).ToArray();
 			Rigidbody[] owners = cols.ConvertAll(c => c.attachedRigidbody).ToArray();
+			var joints = Engine.Joints.FindAll(j => Live(j) && j.connectedBody != null && !j.connectedBody.m_destroyed);
+			var start = new Dictionary<Transform, Vector3>();
+			foreach (Joint j in joints) { start[j.Own] = j.Own.position; start[j.connectedBody.transform] = j.connectedBody.transform.position; }
 			foreach (Rigidbody rb in Engine.Bodies.ToArray()) if (Live(rb)) rb.Integrate(dt, cols, bounds, owners);
-			StepJoints();
+			StepJoints(joints, start, dt);
+			foreach (Rigidbody rb in Engine.Bodies) rb.m_driven = false;
 			StepTriggers();
 		}
 
-		// The connected pair forms a chain; a body that leads no joint is led from the chain's root (a body whose joint no other joint leads into).
-		static void StepJoints()
+		// Who carries a jointed group: the body whose velocity a script set since the last step, the fastest so set if several;
+		// a group nobody drove is carried by its joint owners that no joint holds. Kinematic bodies are never moved by joints: they carry what they hold.
+		// The others take their joint's recorded pose and their carrier's velocity (a kinematic carrier's: how far it was moved this step).
+		static void StepJoints(List<Joint> joints, Dictionary<Transform, Vector3> start, float dt)
 		{
-			var joints = Engine.Joints.FindAll(j => Live(j) && j.connectedBody != null && !j.connectedBody.m_destroyed);
-			if (joints.Count == 0) return;
 			var connectedOf = new HashSet<Transform>();
 			foreach (Joint j in joints) connectedOf.Add(j.connectedBody.transform);
-			var visited = new HashSet<Transform>();
-			var queue = new Queue<Transform>();
-			var done = new HashSet<Joint>();
-			foreach (Joint j in joints) if (!connectedOf.Contains(j.Own) && visited.Add(j.Own)) queue.Enqueue(j.Own);
-			while (true)
+			var roots = new List<Transform>();
+			var grouped = new HashSet<Transform>();
+			foreach (Joint j0 in joints)
 			{
-				while (queue.Count > 0)
-				{
-					Transform n = queue.Dequeue();
+				if (!grouped.Add(j0.Own)) continue;
+				var group = new List<Transform> { j0.Own };
+				for (int i = 0; i < group.Count; i++)
 					foreach (Joint j in joints)
 					{
-						if (done.Contains(j)) continue;
 						Transform a = j.Own, b = j.connectedBody.transform;
-						if (a != n && b != n) continue;
-						done.Add(j);
-						Transform follower = a == n ? b : a;
-						Place(j, a == n);
-						if (visited.Add(follower)) queue.Enqueue(follower);
+						if (a == group[i] && grouped.Add(b)) group.Add(b);
+						else if (b == group[i] && grouped.Add(a)) group.Add(a);
 					}
+				Rigidbody carrier = null;
+				foreach (Transform t in group)
+				{
+					Rigidbody rb = t.GetComponent<Rigidbody>();
+					if (rb != null && rb.isKinematic) roots.Add(t);
+					else if (rb != null && rb.m_driven && (carrier == null || rb.m_drive.sqrMagnitude > carrier.m_drive.sqrMagnitude)) carrier = rb;
 				}
-				Joint rest = joints.Find(j => !done.Contains(j));
-				if (rest == null) break;
-				visited.Add(rest.Own);
-				queue.Enqueue(rest.Own);
+				if (carrier != null) roots.Add(carrier.transform);
+				else roots.AddRange(group.FindAll(t => !connectedOf.Contains(t)));
+				if (!roots.Exists(group.Contains)) roots.Add(j0.Own);
+			}
+			var queue = new Queue<Transform>(roots);
+			var visited = new HashSet<Transform>(roots);
+			var done = new HashSet<Joint>();
+			while (queue.Count > 0)
+			{
+				Transform n = queue.Dequeue();
+				Rigidbody lead = n.GetComponent<Rigidbody>();
+				Vector3 v = lead == null ? Vector3.zero : lead.isKinematic ? (n.position - start[n]) / dt : lead.m_velocity;
+				Vector3 w = lead == null || lead.isKinematic ? Vector3.zero : lead.m_angularVelocity;
+				foreach (Joint j in joints)
+				{
+					Transform a = j.Own, b = j.connectedBody.transform;
+					if (a != n && b != n || !done.Add(j)) continue;
+					Transform follower = a == n ? b : a;
+					if (roots.Contains(follower)) continue;
+					Place(j, a == n, v, w);
+					if (visited.Add(follower)) queue.Enqueue(follower);
+				}
 			}
 		}
 
-		static void Place(Joint j, bool ownLeads)
+		static void Place(Joint j, bool ownLeads, Vector3 v, Vector3 w)
 		{
 			j.Rel(out Vector3 rp, out Quaternion rr);
 			Transform a = j.Own, b = j.connectedBody.transform;
-			Rigidbody ra = a.GetComponent<Rigidbody>(), rb = j.connectedBody;
+			Rigidbody follower = ownLeads ? j.connectedBody : a.GetComponent<Rigidbody>();
 			if (ownLeads)
 			{
 				Quaternion br = a.rotation * Quaternion.Inverse(rr);
 				b.rotation = br;
 				b.position = a.position - br * rp;
-				if (ra != null) { rb.velocity = ra.velocity; rb.angularVelocity = ra.angularVelocity; }
 			}
 			else
 			{
 				Quaternion br = b.rotation;
 				a.rotation = br * rr;
 				a.position = b.position + br * rp;
-				if (ra != null) { ra.velocity = rb.velocity; ra.angularVelocity = rb.angularVelocity; }
 			}
+			if (follower != null) { follower.m_velocity = v; follower.m_angularVelocity = w; }
 		}
 
 		static List<GameObject> Receivers(Collider c)
@@ -343,7 +369,8 @@ namespace UnityEngine
 				for (int k = 0; k < cols.Count; k++)
 				{
 					if (i == k || cols[k].isTrigger && k < i) continue;
-					if (cols[i].m_go == cols[k].m_go || bodies[i] != null && bodies[i] == bodies[k]) continue;
+					// as in Unity: a Rigidbody must be in the pair, and two colliders of one body never meet (both without a body are equal too)
+					if (cols[i].m_go == cols[k].m_go || bodies[i] == bodies[k]) continue;
 					if (bounds[i].Intersects(bounds[k])) now.Add((cols[i], cols[k]));
 				}
 			}
