@@ -76,7 +76,6 @@ public static class Prefabs
 		vc.Loader = Pt(vc, "Loader", 0, 2, 0.8f).gameObject;
 		vc.Loader.SetActive(loader);
 		vc.Feeder = Kinematic(Pt(vc.Loader.transform, "BucketMount", 0, -1.4f, 2.6f));
-		vc.gameObject.AddComponent<FixedJoint>().connectedBody = vc.Feeder;
 		LoaderController lc = vc.gameObject.AddComponent<LoaderController>();
 		lc.loader_angle_move_snow = 15;
 		lc.bucket_angle_fill_snow = 10;
@@ -154,6 +153,7 @@ public static class Prefabs
 		VehicleController vc = go.AddComponent<VehicleController>();
 		vc.VT = type;
 		vc.fuel_level = vc.max_fuel_level = fuel;
+		vc.health = 1;
 		vc.fuel_consumption_rate = fuel / 4000f;
 		vc.mud_capability = type == VT.truck ? 0.5f : 0.2f;
 		vc.body_mr = go.GetComponentInChildren<MeshRenderer>(true);
@@ -170,7 +170,8 @@ public static class Prefabs
 		cam_path.waypoints = new[] { new Waypoint(), new Waypoint { position = vc.door.localPosition + new Vector3(0, 0.6f, 0), rotation = new Vector3(0, 90, 0) }, new Waypoint { position = cam.transform.localPosition, rotation = new Vector3(10, 0, 0) } };
 		vc.cam_path = cam_path;
 		vc.raycast_point = Pt(go.transform, "RaycastPoint", 0, 1, l / 2 + 0.3f);
-		vc.tow_points = new[] { Pt(go.transform, "TowFront", 0, 0.6f, l / 2 + 0.1f).gameObject, Pt(go.transform, "TowBack", 0, 0.6f, -l / 2 - 0.1f).gameObject };
+		// the back tow point first: a vehicle towed by tow_points[0] is pulled backwards (FollowAI.reverse)
+		vc.tow_points = new[] { Pt(go.transform, "TowBack", 0, 0.6f, -l / 2 - 0.1f).gameObject, Pt(go.transform, "TowFront", 0, 0.6f, l / 2 + 0.1f).gameObject };
 		Zone(go.transform, "TrailerCheck", 0, 0.5f, 0, w / 2, 1, l / 2).gameObject.AddComponent<MudTrailerTrigger>();
 		vc.hitches = new Transform[0];
 		vc.hitch_types = new HT[0];
@@ -207,6 +208,7 @@ public static class Prefabs
 		ic.equipment_type = type;
 		ic.hitch_type = hitch;
 		ic.attachment_rb = go.GetComponent<Rigidbody>();
+		ic.health = 1;
 		ic.body_smr = go.GetComponentInChildren<MeshRenderer>(true);
 		bool front = hitch == HT.header || hitch == HT.forage_harvester || hitch == HT.tractor_loader || hitch == HT.snow_plow_truck_hitch;
 		bool tongue = hitch == HT.tongue || hitch == HT.gooseneck || hitch == HT.sled_hitch;
@@ -518,8 +520,9 @@ public static class Prefabs
 		go.layer = LayerMask.NameToLayer("Player");
 		go.AddComponent<MeshRenderer>().sharedMaterial = Paint();
 		go.AddComponent<PhotonView>();
+		// the name tag (child 0, hidden for the local player) shows the sender's name: OnPhotonInstantiate reaches the root only
 		Transform tag = Pt(go.transform, "NameTag", 0, 2.2f, 0);
-		tag.gameObject.AddComponent<TextMeshLookat>().tm = tag.gameObject.AddComponent<TextMesh>();
+		go.AddComponent<TextMeshLookat>().tm = tag.gameObject.AddComponent<TextMesh>();
 	}
 
 	// ---- builders ----

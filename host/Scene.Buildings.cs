@@ -69,7 +69,15 @@ namespace Host
 			DFC.DairyCowPrefab = Animal("DairyCow");
 			DFC.VD = Manure(df, "DairyManure", 560, 500);
 			Trigger(df, "DairySilo", 600, 480, t => { t.DFC = DFC; t.is_silo = true; t.unloads_grain = true; });
-			Trigger(df, "DairySiloPit", 600, 470, t => { t.DFC = DFC; t.is_silo = true; });
+			// the silage wagons unload into the silo's blower (an implement of the scene, not the player's; ReceiveGrain fills the silo through its IC)
+			GameObject blower = Child(df, "DairySiloBlower", 604, G, 470);
+			Rigidbody blowerRB = blower.AddComponent<Rigidbody>();
+			blowerRB.isKinematic = true;
+			blower.AddComponent<PhotonView>();
+			ImplementController blowerIC = blower.AddComponent<ImplementController>();
+			blowerIC.attachment_rb = blowerRB;
+			blowerIC.body_smr = Renderer(blower);
+			Trigger(df, "DairySiloPit", 600, 470, t => { t.DFC = DFC; t.IC = blowerIC; t.is_silo = true; });
 			Trigger(df, "DairyFeedBin", 610, 500, t => { t.DFC = DFC; t.is_feedbin = true; });
 			Trigger(df, "DairyFeedBinAuger", 610, 515, t => { t.DFC = DFC; t.is_feedbin = true; t.unloads_grain = true; });
 			Trigger(df, "DairyMilkTank", 600, 525, t => { t.DFC = DFC; t.is_milk = true; t.unloads_grain = true; });
@@ -200,10 +208,10 @@ namespace Host
 			Row(fly, "FlyoverSouthNorth", new Vector3(500, G + 60, -100), new Vector3(0, 0, 1224), 2);
 			LC.PlaneFlyoverPoints = fly.transform;
 
-			// the tornado drifts north along the east edge; its box starts above the ground
+			// the tornado drifts north along the east edge; its box stands on the ground (no Rigidbody: it meets only bodies)
 			GameObject tornado = Root("Tornado", 960, G, 64);
 			BoxCollider tb = Box(tornado, new Vector3(20, 60, 20), true);
-			tb.center = new Vector3(0, 30.5f, 0);
+			tb.center = new Vector3(0, 30, 0);
 			TornadoController tc = tornado.AddComponent<TornadoController>();
 			tc.speed = 2;
 			tc.force = 20;

@@ -39,6 +39,7 @@ namespace Host
 			test1.texture2 = new Texture2D(256, 256) { name = "texture2" };
 			test1.trans = LC.Player.transform;
 			test1.update_timer_limit = 1;
+			test1.update = true;	// nothing in the code sets it: the scene ticks it
 
 			Child(s, "SmoothFilter", 280, G, 280).AddComponent<SmoothFilter>();
 			Child(s, "Rotator", 280, G + 3, 280).AddComponent<Rotator>().Angles = new Vector3(0, 30, 0);

@@ -64,7 +64,7 @@ customizationTracks: customizationTracks*
 		// fields the scene leaves unset: the code sets them while playing, or tests them for null
 		static readonly HashSet<string> Unset = new HashSet<string> { "LevelController.tp1", "LevelController.tp2", "MultiplayerController.PlayerCapsule",
 			"GrainTriggers.PS", "GrainTriggers.grain_door", "AugerLineup.bin_top", "DeerStand.spawned_deer", "CropDuster.points", "UltimateRope.RopeStart",
-			"FieldController.trans" };
+			"FieldController.trans", "ImplementController.body_lod" };
 
 		// game-assembly types the scene fills like engine ones (plain holders)
 		static readonly HashSet<Type> Holders = new HashSet<Type> { typeof(TouchPad), typeof(ThrottleSlider), typeof(WMG_Axis_Graph) };
@@ -284,6 +284,51 @@ customizationTracks: customizationTracks*
 			return null;
 		}
 
+		// toggles the scene wires to a handler, by the tap they stand for: "Type.Method" takes the toggle's value, "Type.Method arg" is the one turned on
+		public static readonly Dictionary<string, Toggle> Toggles = new Dictionary<string, Toggle>();
+
+		static void Wire(string tap, Toggle t, Action<bool> call)
+		{
+			t.onValueChanged.AddListener(b => call(b));
+			Toggles[tap] = t;
+		}
+
+		// the dealership's option toggles call its Set handlers; the wheels and the colours are one group each
+		static void DealershipToggles(InterfaceController IC)
+		{
+			Toggles.Clear();
+			Wire("InterfaceController.DealershipSetLoader", IC.customizationLoaderToggle, IC.DealershipSetLoader);
+			Wire("InterfaceController.DealershipSetTruck", IC.customizationTruckBoxToggle, IC.DealershipSetTruck);
+			Wire("InterfaceController.DealershipSetTrailer", IC.customizationTrailerToggle, IC.DealershipSetTrailer);
+			Wire("InterfaceController.DealershipSetTracks", IC.customizationTracksToggle, IC.DealershipSetTracks);
+			Toggle[] wheels = { IC.customizationWheelSingleToggle, IC.customizationWheelNarrowToggle, IC.customizationWheelDualToggle };
+			Toggle[] colors = IC.customizationColorToggles.Select(i => i.transform.parent.GetComponent<Toggle>()).ToArray();
+			Group(IC.customizationWheels, "WheelsGroup", wheels);
+			Group(IC.customizationColor, "ColorsGroup", colors);
+			for (int i = 0; i < wheels.Length; i++) {
+				int w = i;
+				Wire("InterfaceController.DealershipSetWheels " + w, wheels[w], b => IC.DealershipSetWheels(w));
+			}
+			for (int i = 0; i < colors.Length; i++) {
+				int c = i;
+				Wire("InterfaceController.DealershipSetColor " + c, colors[c], b => IC.DealershipSetColor(c));
+			}
+		}
+
+		// the settings panel's toggles: one per quality, resolution and steering choice, and easy mud
+		static void SettingsToggles(InterfaceController IC)
+		{
+			Toggle[][] groups = { new[] { IC.toggle_lowGFX, IC.toggle_mediumGFX, IC.toggle_highGFX }, new[] { IC.toggle_lowRES, IC.toggle_mediumRES, IC.toggle_highRES } };
+			for (int i = 0; i < 3; i++) {
+				int n = i;
+				Wire("InterfaceController.SetGraphicsQuality " + n, groups[0][n], b => IC.SetGraphicsQuality(n));
+				Wire("InterfaceController.SetResolution " + n, groups[1][n], b => IC.SetResolution(n));
+			}
+			Wire("InterfaceController.SetSteeringMethod 1", IC.toggle_tiltSteering, b => IC.SetSteeringMethod(1));
+			Wire("InterfaceController.SetSteeringMethod 2", IC.toggle_SliderSteering, b => IC.SetSteeringMethod(2));
+			Wire("InterfaceController.SetEasyMudToggle", IC.toggle_EasyMud, IC.SetEasyMudToggle);
+		}
+
 		// the start menu's and the tractor choice's buttons, and which UI objects show at the start
 		static void ButtonsAndStates(InterfaceController IC)
 		{
@@ -299,6 +344,8 @@ customizationTracks: customizationTracks*
 			UIButton(IC.choose_tractor_panel, "IH 1086", () => IC.SelectStartingTractor(0));
 			UIButton(IC.choose_tractor_panel, "JD 4455", () => IC.SelectStartingTractor(1));
 			UIButton(IC.choose_tractor_panel, "Ford 8630", () => IC.SelectStartingTractor(2));
+			DealershipToggles(IC);
+			SettingsToggles(IC);
 			foreach (KeyValuePair<string, GameObject> kv in madeUI) {
 				bool obj;
 				uiIsObject.TryGetValue(kv.Key, out obj);

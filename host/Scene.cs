@@ -206,6 +206,12 @@ namespace Host
 		static void Fields(LevelController LC)
 		{
 			LC.FieldControllers = new FieldController[16];
+			// the heap the foliage puts on a hay or straw mound cell: four sloped faces, 1 m across, 0.4 m high
+			Mesh mound = new Mesh { name = "HayStrawMound" };
+			mound.vertices = new[] { new Vector3(-0.5f, 0, -0.5f), new Vector3(0.5f, 0, -0.5f), new Vector3(0.5f, 0, 0.5f), new Vector3(-0.5f, 0, 0.5f), new Vector3(0, 0.4f, 0) };
+			mound.triangles = new[] { 0, 4, 1, 1, 4, 2, 2, 4, 3, 3, 4, 0 };
+			mound.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1), new Vector2(0.5f, 0.5f) };
+			mound.RecalculateNormals();
 			for (int n = 0; n < 16; n++) {
 				float ox = 256 * (n / 4), oz = 256 * (n % 4);
 				GameObject f = Root("Field_" + n, ox, 0, oz);
@@ -243,6 +249,7 @@ namespace Host
 				FCr.distance_power = 2;
 				FCr.trans_dist = 50;
 				FCr.camera_height = 2;
+				FCr.HayStrawMound = mound;
 				LC.FieldControllers[n] = FC;
 			}
 		}

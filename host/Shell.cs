@@ -76,7 +76,8 @@ namespace Host
 				Tap(w[1], w.Skip(2).ToArray(), o);
 				break;
 			case "axis":
-				CrossPlatformInputManager.SetAxis(w[1], float.Parse(w[2], Inv));
+				// the name may hold spaces ("Mouse Y"); the value is the last word
+				CrossPlatformInputManager.SetAxis(string.Join(" ", w.Skip(1).Take(w.Length - 2)), float.Parse(w[w.Length - 1], Inv));
 				break;
 			case "type":
 				int dot = w[1].IndexOf('.');
@@ -112,6 +113,16 @@ namespace Host
 		// tap Type.Method args...: a public method of the scene's one Type component, as a UI button calls it.
 		static void Tap(string target, string[] args, TextWriter o)
 		{
+			// a handler that a toggle calls is touched through its toggle: "Type.Method value" sets it, "Type.Method arg" turns it on
+			Toggle toggle;
+			if (args.Length == 1 && Scene.Toggles.TryGetValue(target + " " + args[0], out toggle)) {
+				toggle.isOn = true;
+				return;
+			}
+			if (args.Length == 1 && Scene.Toggles.TryGetValue(target, out toggle)) {
+				toggle.isOn = (bool)Convert(args[0], typeof(bool));
+				return;
+			}
 			int dot = target.LastIndexOf('.');
 			Component c = One(target.Substring(0, dot));
 			string name = target.Substring(dot + 1);
