@@ -27,6 +27,7 @@ namespace Game.Tests
 		protected void Start()
 		{
 			PhotonNetwork.offlineMode = false;
+			Screen.SetResolution(1920, 1080, true);
 			foreach (string axis in new[] { "Horizontal", "Vertical", "Throttle", "Brake", "Steering", "Mouse X", "Mouse Y" }) {
 				CrossPlatformInputManager.SetAxis(axis, 0);
 			}

@@ -115,7 +115,7 @@ namespace Game.Tests
 			Transform gooseneck = truck.hitches[System.Array.IndexOf(truck.hitch_types, ImplementController.HitchType.gooseneck)];
 			Move(truck, trailer.hitch.position - gooseneck.position);
 			Assert.Contains("labelConnectImplement", Run("screen"));
-			Run("tap InterfaceController.ButtonConnectImplement", "frames 3");
+			Run("tap InterfaceController.ButtonConnectImplement", "frames 15");
 			Assert.DoesNotContain("buttonLoadLivestock", Run("screen"));
 
 			// the dealer's yard: 99
