@@ -1,3 +1,4 @@
+// Stand-in for the game's Unity prefabs (not in this repository): blank placeholders built in code, no art.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityStandardAssets.Cameras;

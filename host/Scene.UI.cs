@@ -1,3 +1,4 @@
+// Stand-in for the game's Unity scene (not in this repository): the host builds it in code.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -55,6 +55,7 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			Engine.Clear();
+			PhotonNetwork.Disconnect();	// a hosted room lives in this process: the next test starts with none
 			try {
 				Directory.Delete(Data, true);
 			} catch (IOException) {
