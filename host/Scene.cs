@@ -47,6 +47,9 @@ namespace Host
 			GameObject storm = Root("UniStorm", 0, 0, 0);
 			storm.tag = "UniStorm";
 			LC.weather = storm.AddComponent<UniStormMobileWeatherSystem_C>();
+			// a 45-minute day (growth counts seconds, months are two days): corn planted in spring ripens by September, wheat sown in autumn by May
+			LC.weather.dayLength = 30;
+			LC.weather.nightLength = 15;
 			storm.AddComponent<UniStormWeatherForecast>().generateForecastOnStart = true;
 
 			Ground();

@@ -188,7 +188,7 @@ namespace Game.Tests
 		{
 			NewGame();
 			UniStormWeatherForecast UWF = Clock.UWF;
-			// at day speed 10 a 0.1 s frame is 1/600 of the day's part: the weather's time weight
+			// at day speed 10 a 0.1 s frame is 1/1800 of the day's part: the weather's time weight
 			Run("tap InterfaceController.SetDaySpeed 10", "dt 0.1");
 			Clock.monthCounter = 10;
 			for (int i = 0; i < 24; i++) {
@@ -197,9 +197,9 @@ namespace Game.Tests
 			Run("frames 1");
 			float moisture = LC.globalMoisture, snow = LC.shader_snow_level, dead = LC.shader_dead_level;
 			Run("frames 5");
-			Assert.Equal(moisture + 5 * 60 / 600f, LC.globalMoisture, 3);
-			Assert.Equal(snow + 5 * 4 / 600f, LC.shader_snow_level, 4);
-			Assert.Equal(dead + 5 / 600f, LC.shader_dead_level, 4);
+			Assert.Equal(moisture + 5 * 60 / 1800f, LC.globalMoisture, 3);
+			Assert.Equal(snow + 5 * 4 / 1800f, LC.shader_snow_level, 4);
+			Assert.Equal(dead + 5 / 1800f, LC.shader_dead_level, 4);
 			Assert.True(LC.snow_plane.activeSelf);
 
 			Clock.monthCounter = 5;
@@ -211,9 +211,9 @@ namespace Game.Tests
 			snow = LC.shader_snow_level;
 			dead = LC.shader_dead_level;
 			Run("frames 5");
-			Assert.Equal(moisture - 5 * 30 / 600f, LC.globalMoisture, 3);
-			Assert.Equal(snow - 5 / 600f, LC.shader_snow_level, 4);
-			Assert.Equal(dead - 5 / 600f, LC.shader_dead_level, 4);
+			Assert.Equal(moisture - 5 * 30 / 1800f, LC.globalMoisture, 3);
+			Assert.Equal(snow - 5 / 1800f, LC.shader_snow_level, 4);
+			Assert.Equal(dead - 5 / 1800f, LC.shader_dead_level, 4);
 			Assert.False(LC.snow_plane.activeSelf);
 
 			// February 2 at midnight: a new year, a new forecast, spring with the ground at 50 %
