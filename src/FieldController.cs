@@ -388,7 +388,7 @@ public class FieldController : MonoBehaviour
 		}
 		
 		
-		grow_timer += Time.deltaTime * LC.daySpeed;
+		grow_timer += Time.deltaTime * LC.daySpeed * LC.cropSpeed;
 		
 		if (grow_timer > growth_speed_time)
 		{
