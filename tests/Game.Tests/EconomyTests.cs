@@ -11,18 +11,12 @@ namespace Game.Tests
 	// the dealership, the equipment map; then the rules they rest on.
 	public class EconomyTests : HostTest
 	{
-		LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
 		GrainElevator GE { get { return LC.GrainElevator; } }
 		GrainPlatform GP { get { return LC.grain_platform; } }
 		VehicleController Tractor { get { return LC.Vehicles[2]; } }
 		VehicleController Combine { get { return LC.Vehicles[3]; } }
 		TrailerController Wagon { get { return (TrailerController)LC.Implements[2]; } }
 		GameObject Preview { get { return (GameObject)Shell.Walk("InterfaceController.dealershipEquipmentSpawned"); } }
-
-		void NewGame()
-		{
-			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
-		}
 
 		float Money()
 		{

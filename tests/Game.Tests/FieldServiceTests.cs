@@ -11,15 +11,7 @@ namespace Game.Tests
 	// Field 6 (purchased, workable inside 16..240) lies at x 256..512, z 512..768; vehicles are set down there facing +z and driven.
 	public class FieldServiceTests : HostTest
 	{
-		LevelController LC;
-		FieldController F6;
-
-		void NewGame()
-		{
-			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
-			LC = (LevelController)Shell.One("LevelController");
-			F6 = LC.FieldControllers[6];
-		}
+		FieldController F6 { get { return LC.FieldControllers[6]; } }
 
 		T Buy<T>(string path) where T : Component
 		{

@@ -14,7 +14,6 @@ namespace Game.Tests
 	public class FieldWorkTests : HostTest
 	{
 		const string B = "tap InterfaceController.";
-		LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
 
 		VehicleController NewGame(string vehicle)
 		{

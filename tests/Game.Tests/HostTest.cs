@@ -34,6 +34,14 @@ namespace Game.Tests
 			Shell.Start(Data);
 		}
 
+		protected LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
+
+		// a new single-player game with the first starter tractor
+		protected void NewGame()
+		{
+			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
+		}
+
 		// typed lines; returns what they printed
 		protected string Run(params string[] lines)
 		{

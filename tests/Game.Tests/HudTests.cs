@@ -9,12 +9,6 @@ namespace Game.Tests
 	// livestock load button) and the four slips it rests on.
 	public class HudTests : HostTest
 	{
-		LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
-
-		void NewGame()
-		{
-			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
-		}
 
 		ImplementController Buy(string path)
 		{

@@ -10,12 +10,6 @@ namespace Game.Tests
 	// animals moving, the livestock tab; then the rules they rest on.
 	public class LivestockTests : HostTest
 	{
-		LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
-
-		void NewGame()
-		{
-			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
-		}
 
 		// a button press: its frame follows (rows of the last list go at the end of the frame)
 		string Tap(string line)

@@ -16,12 +16,6 @@ namespace Game.Tests
 	// J45 (messages) is HudTests.J45_MessagesShowOldestFirstEachForItsTime.
 	public class ServicesTests : HostTest
 	{
-		LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
-
-		void NewGame()
-		{
-			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
-		}
 
 		// frames until the game's log shows the text (a web request answers on its own thread)
 		string FramesUntil(string text)

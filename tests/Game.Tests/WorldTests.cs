@@ -10,14 +10,8 @@ namespace Game.Tests
 	// chainsaw (J42), garden hose (J43), and the rules they rest on.
 	public class WorldTests : HostTest
 	{
-		LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
 		InterfaceController IC { get { return LC.IC; } }
 		UniStormMobileWeatherSystem_C Clock { get { return LC.weather; } }
-
-		void NewGame()
-		{
-			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
-		}
 
 		bool Shown(string path)
 		{
