@@ -499,6 +499,16 @@ public partial class InterfaceController : MonoBehaviour
         buttonAttachedIndicator.gameObject.SetActive((implement != null && implement.attached_PVs.Count > 0) || (loader_implement != null && loader_implement.attached_PVs.Count > 0));
         ShowButton(buttonAttachDetachObjectRear, labelAttachDetachObjectRear, (implement != null && implement.show_attach_object_rear) || (loader_implement != null && loader_implement.show_attach_object_rear));
         buttonGPS.SetActive(driving && vehicle.FC != null);
+        StandPanel.SetActive(!driving && LC.in_deer_stand);
+
+        //pulling sled: its weights and the distance pulled, in feet
+        bool sled = implement != null && implement.equipment_type == ImplementController.EquipmentType.pulling_sled;
+        PullingSledPanel.SetActive(sled);
+        if (sled)
+        {
+            PullingSledWeight.text = implement.pull_weight_level.ToString();
+            PullingSledDistance.text = (implement.sled_pull_distance * 3.2808f).ToString("0") + " ft";
+        }
 
         //livestock trailer standing in a pen's load trigger
         bool show_load = false;

@@ -292,6 +292,7 @@ namespace Game.Tests
 			Assert.Equal(stand.interior.position, LC.Player.transform.position);
 			Assert.Equal(15f, LC.PlayerCamera.GetComponent<Camera>().fieldOfView);
 			Assert.True(Shown("InterfaceController.ScopeImage"));
+			Assert.True(Shown("InterfaceController.StandPanel"));
 			Assert.NotNull(stand.spawned_deer);
 
 			// level aim passes over the deer: it runs off and another comes later
@@ -307,6 +308,7 @@ namespace Game.Tests
 			Assert.Equal(stand.entrance.position, LC.Player.transform.position);
 			Assert.Equal(60f, LC.PlayerCamera.GetComponent<Camera>().fieldOfView);
 			Assert.False(Shown("InterfaceController.ScopeImage"));
+			Assert.False(Shown("InterfaceController.StandPanel"));
 			Assert.False(LC.gun.activeSelf);
 			Assert.DoesNotContain("buttonHarvestDeer", Run("screen"));
 			// harvesting from afar pays nothing
