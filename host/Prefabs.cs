@@ -209,6 +209,7 @@ public static class Prefabs
 		ic.equipment_type = type;
 		ic.hitch_type = hitch;
 		ic.attachment_rb = go.GetComponent<Rigidbody>();
+		ic.attachment_rb.drag = 1;	// its wheels' rolling resistance: let go while moving, it comes to rest
 		ic.health = 1;
 		ic.body_smr = go.GetComponentInChildren<MeshRenderer>(true);
 		bool front = hitch == HT.header || hitch == HT.forage_harvester || hitch == HT.tractor_loader || hitch == HT.snow_plow_truck_hitch;

@@ -125,6 +125,8 @@ namespace UnityEngine
 				{
 					t.position += new Vector3(0, ground - bottom, 0);
 					if (v.y < 0) v.y = 0;
+					// below the sleep threshold (0.1 m/s) a body on its ground that nothing drives or pushes comes to rest
+					if (!m_driven && !pushed && v.sqrMagnitude < 0.01f && w.sqrMagnitude < 0.01f) v = w = Vector3.zero;
 				}
 			}
 			if (v == Vector3.zero && w == Vector3.zero && useGravity) { if (m_restSteps == 0) m_restSteps = 1; m_restPos = t.position; }
