@@ -32,9 +32,19 @@ namespace Game.Tests
 				CrossPlatformInputManager.SetAxis(axis, 0);
 			}
 			Shell.Start(Data);
+			lc = null;
 		}
 
-		protected LevelController LC { get { return (LevelController)Shell.One("LevelController"); } }
+		// the scene's LevelController, looked up again after a new start or scene load
+		LevelController lc;
+		protected LevelController LC {
+			get {
+				if (lc == null) {
+					lc = (LevelController)Shell.One("LevelController");
+				}
+				return lc;
+			}
+		}
 
 		// a new single-player game with the first starter tractor
 		protected void NewGame()
