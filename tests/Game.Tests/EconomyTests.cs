@@ -23,14 +23,6 @@ namespace Game.Tests
 			return Number("LevelController.PlayerMoney");
 		}
 
-		// moves a vehicle (and what is hitched to it) or an implement by the horizontal offset, as driving it there would
-		void Move(Component c, Vector3 offset)
-		{
-			offset.y = 0;
-			c.transform.position += offset;
-			Run("frames 3");
-		}
-
 		static void Load(VehicleController vc, CT crop, int storage, float moisture)
 		{
 			vc.crop_type = crop;

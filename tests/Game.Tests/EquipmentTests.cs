@@ -21,29 +21,6 @@ namespace Game.Tests
 			return Number("LevelController.PlayerMoney");
 		}
 
-		// buys at the dealership, with the options tapped (e.g. "DealershipSetTrailer True")
-		T Buy<T>(string path, params string[] options) where T : Component
-		{
-			LC.Player.transform.position = LC.DLC.transform.position + Vector3.up;
-			Run("frames 1", B + "DealershipOpenClosePanel True", B + "DealershipSelectEquipment " + path);
-			Run(options.Select(o => B + o).ToArray());
-			Run(B + "DealershipPurchase", B + "DealershipOpenClosePanel False", "frames 2");
-			return path.StartsWith("Vehicles") ? (T)(Component)LC.Vehicles.Last() : (T)(Component)LC.Implements.Last();
-		}
-
-		void Drive(VehicleController vc)
-		{
-			Run("tap LevelController.MapDriveVehicle " + LC.Vehicles.IndexOf(vc), "frames 3");
-		}
-
-		// moves a vehicle (and what is hitched to it) or an implement by the horizontal offset, as driving it there would
-		void Move(Component c, Vector3 offset)
-		{
-			offset.y = 0;
-			c.transform.position += offset;
-			Run("frames 3");
-		}
-
 		// drives the vehicle, stands the implement with its hitch on the vehicle's hitch of its type and connects it
 		void Hitch(VehicleController vc, ImplementController ic)
 		{

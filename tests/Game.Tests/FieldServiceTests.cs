@@ -13,14 +13,6 @@ namespace Game.Tests
 	{
 		FieldController F6 { get { return LC.FieldControllers[6]; } }
 
-		T Buy<T>(string path) where T : Component
-		{
-			LC.Player.transform.position = LC.DLC.transform.position + Vector3.up;
-			Run("frames 1", "tap InterfaceController.DealershipOpenClosePanel True", "tap InterfaceController.DealershipSelectEquipment " + path,
-				"tap InterfaceController.DealershipPurchase", "tap InterfaceController.DealershipOpenClosePanel False", "frames 2");
-			return path.StartsWith("Vehicles") ? (T)(Component)LC.Vehicles.Last() : (T)(Component)LC.Implements.Last();
-		}
-
 		VehicleController Vehicle(string name)
 		{
 			return LC.Vehicles.First(v => v.name.Contains(name));

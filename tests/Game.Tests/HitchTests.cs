@@ -15,19 +15,6 @@ namespace Game.Tests
 		VehicleController Tractor { get { return LC.Vehicles[2]; } }
 		VehicleController Combine { get { return LC.Vehicles[3]; } }
 
-		T Buy<T>(string path) where T : Component
-		{
-			LC.Player.transform.position = LC.DLC.transform.position + Vector3.up;
-			Run("frames 1", "tap InterfaceController.DealershipOpenClosePanel True", "tap InterfaceController.DealershipSelectEquipment " + path,
-				"tap InterfaceController.DealershipPurchase", "tap InterfaceController.DealershipOpenClosePanel False", "frames 2");
-			return (T)(Component)LC.Implements.Last();
-		}
-
-		void Drive(VehicleController vc)
-		{
-			Run("tap LevelController.MapDriveVehicle " + LC.Vehicles.IndexOf(vc), "frames 3");
-		}
-
 		// moves a vehicle (with what it holds) or an implement by the offset, as driving it there would
 		void Place(Component c, Vector3 offset)
 		{

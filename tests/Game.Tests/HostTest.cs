@@ -52,6 +52,30 @@ namespace Game.Tests
 			Run("tap InterfaceController.LoadSPGame", "frames 40", "tap InterfaceController.SelectStartingTractor 0", "frames 20");
 		}
 
+		// buys at the dealership, with the options tapped (e.g. "DealershipSetTrailer True")
+		protected T Buy<T>(string path, params string[] options) where T : Component
+		{
+			LC.Player.transform.position = LC.DLC.transform.position + Vector3.up;
+			Run("frames 1", "tap InterfaceController.DealershipOpenClosePanel True", "tap InterfaceController.DealershipSelectEquipment " + path);
+			Run(options.Select(o => "tap InterfaceController." + o).ToArray());
+			Run("tap InterfaceController.DealershipPurchase", "tap InterfaceController.DealershipOpenClosePanel False", "frames 2");
+			return path.StartsWith("Vehicles") ? (T)(Component)LC.Vehicles.Last() : (T)(Component)LC.Implements.Last();
+		}
+
+		// drives the vehicle, chosen on the equipment map
+		protected void Drive(VehicleController vc)
+		{
+			Run("tap LevelController.MapDriveVehicle " + LC.Vehicles.IndexOf(vc), "frames 3");
+		}
+
+		// moves a vehicle (and what is hitched to it) or an implement by the horizontal offset, as driving it there would
+		protected void Move(Component c, Vector3 offset)
+		{
+			offset.y = 0;
+			c.transform.position += offset;
+			Run("frames 3");
+		}
+
 		// typed lines; returns what they printed
 		protected string Run(params string[] lines)
 		{

@@ -17,14 +17,6 @@ namespace Game.Tests
 			return Run("tap InterfaceController." + line, "frames 1");
 		}
 
-		ImplementController Buy(string path)
-		{
-			LC.Player.transform.position = LC.DLC.transform.position + Vector3.up;
-			Run("frames 1", "tap InterfaceController.DealershipOpenClosePanel True", "tap InterfaceController.DealershipSelectEquipment " + path,
-				"tap InterfaceController.DealershipPurchase", "tap InterfaceController.DealershipOpenClosePanel False", "frames 5");
-			return LC.Implements.Last();
-		}
-
 		// a building bought at its for-sale marker
 		void BuyBuilding(Transform marker)
 		{
@@ -36,7 +28,7 @@ namespace Game.Tests
 		TrailerController Hitched(string path)
 		{
 			Run("tap LevelController.ExitVehicle", "frames 2");
-			TrailerController trailer = (TrailerController)Buy(path);
+			TrailerController trailer = Buy<TrailerController>(path);
 			Run("tap LevelController.MapDriveVehicle 0", "frames 50");
 			VehicleController truck = LC.current_vehicle;
 			trailer.transform.position += truck.hitches[Array.IndexOf(truck.hitch_types, trailer.hitch_type)].position - trailer.hitch.position;
