@@ -21,18 +21,6 @@ namespace Game.Tests
 			return Number("LevelController.PlayerMoney");
 		}
 
-		// drives the vehicle, stands the implement with its hitch on the vehicle's hitch of its type and connects it
-		void Hitch(VehicleController vc, ImplementController ic)
-		{
-			Drive(vc);
-			Transform hitch = vc.hitches[Array.IndexOf(vc.hitch_types, ic.hitch_type)];
-			ic.transform.rotation = vc.transform.rotation;
-			ic.transform.position += hitch.position - ic.hitch.position;
-			// both stay kinematic for 0.25 s after hitching
-			Run("frames 1", B + "ButtonConnectImplement", "frames 15");
-			Assert.True(ic.is_connected);
-		}
-
 		// within 3 % (the tank's float steps)
 		static void Near(float expected, float actual)
 		{

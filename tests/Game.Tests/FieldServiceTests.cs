@@ -26,16 +26,6 @@ namespace Game.Tests
 			Run("tap LevelController.MapDriveVehicle " + LC.Vehicles.IndexOf(vc), "frames 5");
 		}
 
-		// stands the implement with its hitch on the vehicle's hitch of its type and connects it
-		void Hitch(VehicleController vc, ImplementController ic)
-		{
-			Transform hitch = vc.hitches[Array.IndexOf(vc.hitch_types, ic.hitch_type)];
-			ic.transform.rotation = vc.transform.rotation;
-			ic.transform.position += hitch.position - ic.hitch.position;
-			Run("frames 1", "tap InterfaceController.ButtonConnectImplement", "frames 15");
-			Assert.True(ic.is_connected);
-		}
-
 		// sets a layer of field 6's cells x0..x1, z0..z1 (inclusive), and their crop when given
 		void Cells(int x0, int x1, int z0, int z1, int layer, ushort value, CT? crop = null)
 		{

@@ -23,7 +23,7 @@ namespace Game.Tests
 		}
 
 		// the vehicle, driven, backs its hitch of the implement's type onto the implement's hitch, and the hitch button is touched
-		void Hitch(VehicleController vc, ImplementController ic)
+		void BackOnto(VehicleController vc, ImplementController ic)
 		{
 			Drive(vc);
 			Vector3 to = ic.hitch.position - vc.hitches[Array.IndexOf(vc.hitch_types, ic.hitch_type)].position;
@@ -57,7 +57,7 @@ namespace Game.Tests
 			NewGame();
 			TrailerController wagon = (TrailerController)LC.Implements[2];
 			ImplementController drill = LC.Implements[4];
-			Hitch(Tractor, wagon);
+			BackOnto(Tractor, wagon);
 			Assert.True(wagon.is_connected);
 			// the drill's hitch meets the wagon's hitch: the second hitch button shows
 			Place(Tractor, drill.hitch.position - wagon.wagon_hitch.position);
@@ -91,7 +91,7 @@ namespace Game.Tests
 		{
 			NewGame();
 			TrailerController flat = Buy<TrailerController>("Implements/FUSA_Flatbed");
-			Hitch(Truck, flat);
+			BackOnto(Truck, flat);
 			// the ATV up on the deck: its trailer check meets the flatbed's trailer trigger
 			Place(Atv, flat.transform.TransformPoint(0, 1, -2) - Atv.transform.position);
 			Drive(Atv);
@@ -161,7 +161,7 @@ namespace Game.Tests
 		{
 			NewGame();
 			TrailerController flat = Buy<TrailerController>("Implements/FUSA_Flatbed");
-			Hitch(Truck, flat);
+			BackOnto(Truck, flat);
 			Assert.DoesNotContain("buttonAttachDetachObject", Run("screen"));
 			// a bale (as the baler leaves it), a log (as the chainsaw leaves it) and the plow, up on the deck
 			Transform bale = Spawn<Transform>("FUSA_Round_Bale_Hay", flat.transform.TransformPoint(0, 1.75f, -3));
@@ -202,7 +202,7 @@ namespace Game.Tests
 			HeaderController draper = (HeaderController)LC.Implements[3];
 			Assert.Same(draper.attachment_rb, ht.TrailerHeaderJoint.connectedBody);
 			// the ATV pulls the header trailer: the draper rides on it
-			Hitch(Atv, ht);
+			BackOnto(Atv, ht);
 			Vector3 onTrailer = On(ht, draper), start = draper.transform.position;
 			Go(0.5f, 60);
 			Assert.True(Vector3.Distance(start, draper.transform.position) > 2);
@@ -210,7 +210,7 @@ namespace Game.Tests
 
 			// the combine comes to the draper side on and hitches it: the trailer lets it go
 			Combine.transform.rotation = draper.transform.rotation;
-			Hitch(Combine, draper);
+			BackOnto(Combine, draper);
 			Assert.True(ht.TrailerHeaderJoint == null);
 			start = draper.transform.position;
 			Go(0.5f, 60);
@@ -254,7 +254,7 @@ namespace Game.Tests
 			Assert.Same(plow, Tractor.nearby_implement);
 			// a wagon takes a tongue implement as its second, not a three point one
 			Place(Tractor, new Vector3(0, 0, 10));
-			Hitch(Tractor, wagon);
+			BackOnto(Tractor, wagon);
 			Place(plow, wagon.wagon_hitch.position - plow.hitch.position);
 			Assert.Null(wagon.nearby_trailer);
 			Run("tap InterfaceController.ButtonConnectSecondImplement", "frames 2");

@@ -76,6 +76,20 @@ namespace Game.Tests
 			Run("frames 3");
 		}
 
+		// drives the vehicle (unless already driven), stands the implement with its hitch on the vehicle's hitch of its type and connects it
+		protected void Hitch(VehicleController vc, ImplementController ic)
+		{
+			if (LC.current_vehicle != vc) {
+				Drive(vc);
+			}
+			Transform hitch = vc.hitches[Array.IndexOf(vc.hitch_types, ic.hitch_type)];
+			ic.transform.rotation = vc.transform.rotation;
+			ic.transform.position += hitch.position - ic.hitch.position;
+			// both stay kinematic for 0.25 s after hitching
+			Run("frames 1", "tap InterfaceController.ButtonConnectImplement", "frames 15");
+			Assert.True(ic.is_connected);
+		}
+
 		// typed lines; returns what they printed
 		protected string Run(params string[] lines)
 		{
