@@ -67,6 +67,14 @@ public class EquipmentOptions : MonoBehaviour {
 		if(has_tracks){
 			SetTracks(saved_tracks);
 		}
+		//The implement this vehicle had hitched when saved
+		if(VC != null && !string.IsNullOrEmpty(VC.UID_IMPLEMENT)){
+			foreach(ImplementController i in VC.LC.Implements){
+				if(i.UID == VC.UID_IMPLEMENT){
+					VC.ConnectImplement(i, false);
+				}
+			}
+		}
 	}
 
 	public void SetColor(int i){

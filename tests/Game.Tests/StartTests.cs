@@ -1,5 +1,6 @@
 using System.IO;
 using Host;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -47,6 +48,9 @@ namespace Game.Tests
 		{
 			Run("tap InterfaceController.SetDaySpeed 3");
 			NewGame(1);
+			// the tractor with the grain wagon hitched; the ATV with nothing
+			Hitch(LC.Vehicles[2], LC.Implements[2]);
+			Run("tap LevelController.SaveGame", "frames 10");
 			string vehicles = Print("LevelController.Vehicles");
 			float hour = Number("UniStormMobileWeatherSystem_C.Hour");
 			string forecast = Print("UniStormWeatherForecast.YearWeather");
@@ -61,6 +65,13 @@ namespace Game.Tests
 			Assert.Equal("3", Print("LevelController.daySpeed"));
 			Assert.InRange(Number("UniStormMobileWeatherSystem_C.Hour"), hour - 0.1f, hour + 0.5f);
 			Assert.Equal(forecast, Print("UniStormWeatherForecast.YearWeather"));
+			Assert.Same(LC.Implements[2], LC.Vehicles[2].connected_implement);
+			Assert.True(LC.Implements[2].is_connected);
+			Assert.Null(LC.Vehicles[1].connected_implement);
+			Vector3 wagon = LC.Implements[2].transform.position;
+			Drive(LC.Vehicles[2]);
+			Run("tap InterfaceController.UpdateThrottle 1", "frames 150");
+			Assert.True(Vector3.Distance(wagon, LC.Implements[2].transform.position) > 3);
 
 			// autosave once 600 s of game time have passed (the wait is shortened to its last 10 s)
 			((LevelController)Shell.One("LevelController")).autosave_timer = 590;
