@@ -406,6 +406,10 @@ public static class Prefabs
 		flat.can_haul_bales = true;
 		flat.trailer_object_bounds = Zone(flat.transform, "Deck", 0, 1.9f, -0.5f, 2.5f, 2, 8);
 		Zone(flat.transform, "TrailerTriggerTrailer", 0, 1.6f, -1.5f, 2.3f, 1.2f, 6);
+		// its ramp at the rear, in steps of 0.25 m: vehicles drive up it onto the 1 m deck
+		for (int i = 1; i <= 3; i++) {
+			Box(Pt(flat.transform, "Ramp" + i, 0, i * 0.125f, -6.25f + i * 0.5f).gameObject, new Vector3(2.5f, i * 0.25f, 0.5f), false);
+		}
 		flat.GetComponent<EquipmentOptions>().trailer_seedfert = true;
 		flat.trailer_seedfert = Pt(flat, "SeedFertTanks", 0, 1.5f, 3).gameObject;
 		flat.trailer_seedfert.SetActive(false);

@@ -106,11 +106,13 @@ namespace UnityEngine
 			{
 				Bounds me = OwnBounds(own);
 				float bottom = me.min.y;
+				// a driven body's wheels climb a surface up to 0.3 m above its bottom (a step of a trailer's ramp)
+				float step = m_driven ? 0.3f : 0.05f;
 				for (int i = 0; i < all.Count; i++)
 				{
 					Collider c = all[i];
 					Bounds b = bounds[i];
-					if (c.isTrigger || b.max.y > bottom + 0.05f || b.max.y <= ground || ReferenceEquals(owners[i], this)) continue;
+					if (c.isTrigger || b.max.y > bottom + step || b.max.y <= ground || ReferenceEquals(owners[i], this)) continue;
 					if (b.min.x <= me.max.x && b.max.x >= me.min.x && b.min.z <= me.max.z && b.max.z >= me.min.z) ground = b.max.y;
 				}
 				if (float.IsNegativeInfinity(ground)) ground = 0;

@@ -157,7 +157,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J11_FlatbedStrapsABaleALogAndAnImplementOnItsDeck_ReleasedTheyStay()
+		public void J11_FlatbedStrapsABaleALogAnImplementAndAVehicleDrivenUpItsRamp_ReleasedTheyStay()
 		{
 			NewGame();
 			TrailerController flat = Buy<TrailerController>("Implements/FUSA_Flatbed");
@@ -192,6 +192,25 @@ namespace Game.Tests
 			Go(0.5f, 60);
 			Assert.True(Vector3.Distance(onDeck[0], On(flat, bale)) > 2);
 			Assert.True(new Vector2(left.x - bale.position.x, left.z - bale.position.z).magnitude < 0.05f);
+
+			// the ATV, set behind the ramp, drives up it and stands on the deck; the truck's strap button holds it, and the truck tows it along
+			Atv.transform.rotation = flat.transform.rotation;
+			Place(Atv, flat.transform.TransformPoint(0, 0, -9) - Atv.transform.position);
+			Drive(Atv);
+			Run("tap InterfaceController.UpdateThrottle 0.7", "frames 150", "tap InterfaceController.UpdateThrottle 0", "frames 30", "tap InterfaceController.UpdateThrottle 0.35");
+			Assert.InRange(On(flat, Atv).z, -4, 3);
+			Assert.Equal(flat.transform.position.y + 1, Atv.transform.position.y, 2);
+			Drive(Truck);
+			Run("tap InterfaceController.ButtonAttachDetachObject", "frames 2");
+			Assert.True(Atv.is_attached_trailer);
+			Vector3 onBed = On(flat, Atv);
+			start = Atv.transform.position;
+			Go(1, 60);
+			Assert.True(Vector3.Distance(start, Atv.transform.position) > 3);
+			Assert.True(Vector3.Distance(onBed, On(flat, Atv)) < 0.05f);
+			Run("tap InterfaceController.ButtonAttachDetachObject", "frames 2");
+			Assert.False(Atv.is_attached_trailer);
+			Assert.Empty(flat.attached_objects);
 		}
 
 		[Fact]
