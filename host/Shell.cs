@@ -136,6 +136,8 @@ namespace Host
 					values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 				} catch (FormatException) {
 					continue;
+				} catch (ArgumentException) {
+					continue;
 				}
 				object result = m.Invoke(c, values);
 				if (result is IEnumerator && c is MonoBehaviour) {

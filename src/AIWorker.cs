@@ -150,7 +150,7 @@ public class AIWorker : MonoBehaviour {
                         }
                     }
 
-                    if (transform.position.x < result_bottom.GetChild(0).position.x)
+                    if (transform.position.x < result_top.GetChild(0).position.x)
                     {
                         GT.transform.position = result_top.GetChild(0).position;
                     }
@@ -246,7 +246,7 @@ public class AIWorker : MonoBehaviour {
             //First let's add the next points in conveyor belt to the old ones. We don't care which one we start from, let's just make a big enough loop
             if (backward > 0)
             {
-                for (int i = 0; i < gens_bottom.Count; i++)
+                for (int i = 0; i < gens_top.Count; i++)
                 {
                     if (i % 2 == 1)
                     {
@@ -276,7 +276,7 @@ public class AIWorker : MonoBehaviour {
             }
             else
             {
-                for (int i = 0; i < gens_bottom.Count; i++)
+                for (int i = 0; i < gens_top.Count; i++)
                 {
                     if (i % 2 == 0)
                     {
@@ -446,7 +446,7 @@ public class AIWorker : MonoBehaviour {
 						}
 					}
 
-					if (transform.position.z < result_bottom.GetChild(0).position.z)
+					if (transform.position.z < result_top.GetChild(0).position.z)
 					{
 						GT.transform.position = result_top.GetChild(0).position;
 					}
@@ -542,7 +542,7 @@ public class AIWorker : MonoBehaviour {
 			//First let's add the next points in conveyor belt to the old ones. We don't care which one we start from, let's just make a big enough loop
 			if (forward > 0)
 			{
-				for (int i = 0; i < gens_bottom.Count; i++)
+				for (int i = 0; i < gens_top.Count; i++)
 				{
 					if (i % 2 == 1)
 					{
@@ -572,7 +572,7 @@ public class AIWorker : MonoBehaviour {
 			}
 			else
 			{
-				for (int i = 0; i < gens_bottom.Count; i++)
+				for (int i = 0; i < gens_top.Count; i++)
 				{
 					if (i % 2 == 0)
 					{

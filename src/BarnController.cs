@@ -124,7 +124,7 @@ public class BarnController : MonoBehaviour {
 					cows[i].production = Mathf.Clamp(cows[i].production - (weight_gain_rate * update_timer), minimum_weight, maximum_weight);
 				}
 				else {
-					cows[i].health = Mathf.Clamp(cows[i].health + (health_rate * Time.deltaTime * LC.daySpeed), 0, 100);
+					cows[i].health = Mathf.Clamp(cows[i].health + (health_rate * update_timer), 0, 100);
 				}
 				if (cows[i].health <= 1) {
 					removal_list.Add(i);
@@ -360,6 +360,13 @@ public class BarnController : MonoBehaviour {
 		animal.child_age = 0f;
 		animal.animal_sex = Animal.AnimalSex.cow;
 		PopulatePrefabs();
+		if (!animal_child_gameobjects.Keys.Contains(animal)) {
+			GameObject calf = Instantiate(animal.animal_type == Animal.AnimalType.beef_cow_angus ? BeefCalfAngusPrefab : BeefCalfHerefordPrefab);
+			calf.transform.position = animal_gameobjects[animal].transform.position;
+			calf.GetComponent<AnimalAI>().BC = this;
+			calf.GetComponent<AnimalAI>().barn_number = animal.barn_number;
+			animal_child_gameobjects.Add(animal, calf);
+		}
 	}
 	public void WeanCalf(Animal animal) {
 		Animal tempanimal = new Animal();

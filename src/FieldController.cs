@@ -390,10 +390,10 @@ public class FieldController : MonoBehaviour
 		
 		grow_timer += Time.deltaTime * LC.daySpeed * LC.cropSpeed;
 		
-		if (grow_timer > growth_speed_time)
+		if (grow_timer > growth_speed_time && (GrowthThread == null || !GrowthThread.IsAlive))
 		{
-			StartGrowthThread();
 			grow_update_amount = grow_timer;
+			StartGrowthThread();
 			grow_timer = 0;
 		}
 
@@ -1868,7 +1868,7 @@ public class FieldController : MonoBehaviour
 		Vector2 dir = (new Vector2(x2, y2) - new Vector2(x, y)).normalized;
 		
 		
-		if (x != x2 && y != y2)
+		if (x != x2 || y != y2)
 		{
 			if (growth_data[x,y,3] > 40)
 			{

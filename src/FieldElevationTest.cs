@@ -22,10 +22,10 @@ public class FieldElevationTest : MonoBehaviour {
 		
 		float height = 0;
 		
-		if (field.foliage_type[Mathf.RoundToInt(sphere.position.x),Mathf.RoundToInt(sphere.position.z)] == FieldController.CropType.none) {
+		if (field.foliage_type[Mathf.RoundToInt(sphere.position.x - field.map_offset.x),Mathf.RoundToInt(sphere.position.z - field.map_offset.y)] == FieldController.CropType.none) {
 			RaycastHit hitinfo;
 			
-			if (field.growth_data[Mathf.RoundToInt(sphere.position.x), Mathf.RoundToInt(sphere.position.z), 6] == 2) {
+			if (field.growth_data[Mathf.RoundToInt(sphere.position.x - field.map_offset.x), Mathf.RoundToInt(sphere.position.z - field.map_offset.y), 6] == 2) {
 				
 				if (Physics.Raycast(sphere.position+Vector3.up*100, Vector3.down, out hitinfo, 1000, 1 << 8) && hitinfo.collider != null) {
 					height = hitinfo.point.y;

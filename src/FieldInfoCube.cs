@@ -79,7 +79,7 @@ public class FieldInfoCube : MonoBehaviour {
 						}
 					}
 				}
-			} else {
+			} else if (x >= 0 && x <= 255 && y >= 0 && y <= 255) {
 				FC.foliage_type[x,y] = cropType_change;
 				
 				FC.growth_data[x,y,0] = growth_time_change;

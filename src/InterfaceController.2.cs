@@ -573,6 +573,7 @@ using UnityStandardAssets.CrossPlatformInput;
                 {
                     for (int x = 0; x < 512; x++)
                     {
+                        field_index = 4 * ((x + 512 * (map_quadrant % 2)) / 256) + (y + 512 * (map_quadrant / 2)) / 256;
                         if (LC.FieldControllers[field_index] != null)
                         {
                             if (map_quadrant == 0)

@@ -20,6 +20,7 @@ public partial class InterfaceController : MonoBehaviour
                 MapEquipmentHealth.text = string.Empty;
                 MapEquipmentSellPrice.text = string.Empty;
                 MapEquipmentMoisture.text = string.Empty;
+                MapEquipmentStorage.text = string.Empty;
                 MapEquipmentFuelLabel.SetActive(false);
                 MapEquipmentStorageIcon.sprite = default_storage_icon;
                 return;
@@ -31,6 +32,10 @@ public partial class InterfaceController : MonoBehaviour
             if (selected_vehicle.EO.sprite != null)
             {
                 MapEquipmentIcon.sprite = selected_vehicle.EO.sprite;
+            }
+            else
+            {
+                MapEquipmentIcon.sprite = null;
             }
             MapEquipmentFuelLabel.SetActive(true);
             MapEquipmentFuel.text = (((100f * selected_vehicle.fuel_level) / selected_vehicle.max_fuel_level).ToString("0") + "%");
@@ -107,6 +112,7 @@ public partial class InterfaceController : MonoBehaviour
                 MapEquipmentHealth.text = string.Empty;
                 MapEquipmentSellPrice.text = string.Empty;
                 MapEquipmentMoisture.text = string.Empty;
+                MapEquipmentStorage.text = string.Empty;
                 MapEquipmentStorageIcon.sprite = default_storage_icon;
                 return;
             }

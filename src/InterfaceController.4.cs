@@ -667,7 +667,6 @@ public partial class InterfaceController : MonoBehaviour
 	public void SetupResolution(int value)
 	{
 		Debug.LogWarning ("Setup Resolution Called: " + value);
-		qualityLevel = value;
 		resolutionLevel = value;
 		if(value == 0)
 		{

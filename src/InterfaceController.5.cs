@@ -302,6 +302,7 @@ public partial class InterfaceController : MonoBehaviour {
 		else {
 			dealershipEquipmentSpawned.transform.position	=	spawner.position;
 			LC.DLC.SetupCamera(dealershipEquipmentSpawned.transform, new Vector3(-4, 2, 4), new Vector3(7, 130, 0));
+			return;
 		}
 
 		EquipmentName.text	=	equipmentOptions.EquipmentName;

@@ -368,11 +368,10 @@ public partial class InterfaceController : MonoBehaviour {
 					return;
 				}
 			}
-			LC.AddMoney(ImplementSellPrice(IC));
-			
 			if (IC.EO.EquipmentTag == null || (IC.EO.EquipmentTag != null && IC.EO.EquipmentTag.Length < 2)){
 				return;
 			}
+			LC.AddMoney(ImplementSellPrice(IC));
 
 			if (IC.connected_vehicle != null){
 				if (IC.connected_vehicle.hired_worker){

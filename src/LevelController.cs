@@ -374,7 +374,7 @@ public class LevelController : MonoBehaviour {
 			Player.SetActive(true);
 		}
 		
-		if(!game_loaded) {
+		if(!game_loaded && !IC.loading_text_label.activeSelf) {
 			IC.loading_text_label.SetActive(false);
 			IC.StartMenuPanel.SetActive(true);
 		}
@@ -3206,6 +3206,8 @@ public class LevelController : MonoBehaviour {
 		CloudOnce.CloudVariables.implements = Convert.ToBase64String(ES2.LoadRaw("implements.txt"));
 		CloudOnce.CloudVariables.RoundBalesHay = Convert.ToBase64String(ES2.LoadRaw("RoundBalesHay.txt"));
 		CloudOnce.CloudVariables.RoundBalesStraw = Convert.ToBase64String(ES2.LoadRaw("RoundBalesStraw.txt"));
+		CloudOnce.CloudVariables.SquareBalesHay = Convert.ToBase64String(ES2.LoadRaw("SquareBalesHay.txt"));
+		CloudOnce.CloudVariables.SquareBalesStraw = Convert.ToBase64String(ES2.LoadRaw("SquareBalesStraw.txt"));
 		CloudOnce.CloudVariables.SmallLogs = Convert.ToBase64String(ES2.LoadRaw("SmallLogs.txt"));
 		CloudOnce.CloudVariables.MediumLogs = Convert.ToBase64String(ES2.LoadRaw("MediumLogs.txt"));
 		CloudOnce.CloudVariables.LargeLogs = Convert.ToBase64String(ES2.LoadRaw("LargeLogs.txt"));

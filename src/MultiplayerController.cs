@@ -412,7 +412,8 @@ public class MultiplayerController : MonoBehaviour
             if (LC.Vehicles[x].PV.viewID == vehicle_id)
                 break;
         }
-        LC.Vehicles[x].DisconnectImplement(true);
+        if (x < LC.Vehicles.Count)
+            LC.Vehicles[x].DisconnectImplement(true);
     }
 
     [PunRPC]

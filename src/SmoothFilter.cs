@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class SmoothFilter : MonoBehaviour {
     public static Vector3[] laplacianFilter(Vector3[] sv, int[] t) {
-        Vector3[] smoothedVertices = new Vector3[sv.Length];
+        Vector3[] smoothedVertices = (Vector3[])sv.Clone();
         List<Vector3> listOfAdjacent = new List<Vector3>();
         float sumOfVerticesX = 0, sumOfVerticesY = 0, sumOfVerticesZ = 0;
 
@@ -33,9 +33,9 @@ public class SmoothFilter : MonoBehaviour {
         smoothedVertices = laplacianFilter(sv, t);
 
         for (int i = 0; i < smoothedVertices.Length; i++) {
-            differenceVertices[i].x = smoothedVertices[i].x - (alpha * sv[i].x + (1f - alpha) * sv[i].x);
-            differenceVertices[i].y = smoothedVertices[i].y - (alpha * sv[i].y + (1f - alpha) * sv[i].y);
-            differenceVertices[i].z = smoothedVertices[i].z - (alpha * sv[i].z + (1f - alpha) * sv[i].z);
+            differenceVertices[i].x = smoothedVertices[i].x - (alpha * pv[i].x + (1f - alpha) * sv[i].x);
+            differenceVertices[i].y = smoothedVertices[i].y - (alpha * pv[i].y + (1f - alpha) * sv[i].y);
+            differenceVertices[i].z = smoothedVertices[i].z - (alpha * pv[i].z + (1f - alpha) * sv[i].z);
         }
 
         List<int> adjacentVertexIndexes = new List<int>();
@@ -46,6 +46,9 @@ public class SmoothFilter : MonoBehaviour {
             newVertexCoordinateX = 0;
             newVertexCoordinateY = 0;
             newVertexCoordinateZ = 0;
+            if (adjacentVertexIndexes.Count == 0) {
+                continue;
+            }
 
             for (int j = 0; j < adjacentVertexIndexes.Count; j++) {
                 newVertexCoordinateX += differenceVertices[adjacentVertexIndexes[j]].x;

@@ -351,7 +351,7 @@ public class SnowPlowController : ImplementController {
             int x = Mathf.RoundToInt(triggers[i].position.x - F1.map_offset.x);
             int y = Mathf.RoundToInt(triggers[i].position.z - F1.map_offset.y);
             if (x >= 0 && x <= 255 && y >= 0 && y <= 255 && F1.growth_data[x, y, 3] < 240) {
-                ushort g2 = (ushort)Mathf.Min(240 - F1.growth_data[x, y, 3], storage / triggers.Length);
+                ushort g2 = (ushort)Mathf.Min(240 - F1.growth_data[x, y, 3], Mathf.CeilToInt(storage / (float)triggers.Length));
                 F1.growth_data[x, y, 3] += g2;
                 // Transfer pushback
                 snow_pushback += g2;

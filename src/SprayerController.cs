@@ -165,7 +165,7 @@ public class SprayerController : ImplementController {
 					sprayed = true;
 				}
 			}
-			if (!sprayed && (!is_active || storage <= 0))
+			if (!sprayed && (!is_active || (storage <= 0 && !(use_anhydrous_trailer && connected_trailer.storage > 0))))
 			{
 				if (PS != null && PS.Length >= 1 && !PS[0].isStopped)
 				{

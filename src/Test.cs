@@ -82,9 +82,9 @@ public class Test : MonoBehaviour {
 		}
 		
 		// Initial texture
-		for(int j= 0; j < 1023; j++)
+		for(int j= 0; j < 1024; j++)
 		{
-			for(int i= 0; i < 1023; i++)
+			for(int i= 0; i < 1024; i++)
 			{
 				// Update colors
 				rotation[i,j,0] = 128;
@@ -189,9 +189,9 @@ public class Test : MonoBehaviour {
 				prev_mov_x = trans_x;
 				prev_mov_z = trans_z;
 				
-				if (update_timer > update_timer_limit)
+				if (update_timer > update_timer_limit && (GTThread == null || !GTThread.IsAlive))
 				{
-					rotation2 = rotation;
+					rotation2 = (byte[,,])rotation.Clone();
 					StartThread();
 					update_timer = 0;
 				}

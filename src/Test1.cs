@@ -104,8 +104,8 @@ public class Test1 : MonoBehaviour {
 					if (x < 256 && z < 256 && x >= 0 && z >= 0)
 					{
 						// Update colors
-						rotation[x,z,0] = (byte)(255*(Mathf.Sin(Mathf.Round(0.0174532925f*trans.rotation.eulerAngles.y))+1)*0.5f);
-						rotation[x,z,1] = (byte)(255*(Mathf.Cos(Mathf.Round(0.0174532925f*trans.rotation.eulerAngles.y))+1)*0.5f);
+						rotation[x,z,0] = (byte)(255*(Mathf.Sin(0.0174532925f*Mathf.Round(trans.rotation.eulerAngles.y))+1)*0.5f);
+						rotation[x,z,1] = (byte)(255*(Mathf.Cos(0.0174532925f*Mathf.Round(trans.rotation.eulerAngles.y))+1)*0.5f);
 						
 						rotation[x,z,2] = 0;
 					}
@@ -140,9 +140,9 @@ public class Test1 : MonoBehaviour {
 				prev_mov_x = trans_x;
 				prev_mov_z = trans_z;
 				
-				if (update_timer > update_timer_limit)
+				if (update_timer > update_timer_limit && (GTThread == null || !GTThread.IsAlive))
 				{
-					rotation2 = rotation;
+					rotation2 = (byte[,,])rotation.Clone();
 					StartThread();
 					update_timer = 0;
 				}

@@ -67,6 +67,10 @@ public class UniStormWeatherForecast : MonoBehaviour
 		{
 			worse_season = Random.Range(0, 4);
 		}
+		else
+		{
+			worse_season = -1;
+		}
 		
 		
 		float odds = 1f;

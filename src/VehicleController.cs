@@ -1022,10 +1022,12 @@ public class VehicleController : MonoBehaviour {
 		if(connected_implement != null){
 			connected_implement.gameObject.GetComponent<Rigidbody>().isKinematic = false;
 			connected_implement.ResetVehiclePhysics();
-		}else if(fh_connected_implement != null){
+		}
+		if(fh_connected_implement != null){
 			fh_connected_implement.gameObject.GetComponent<Rigidbody>().isKinematic = false;
 			fh_connected_implement.ResetVehiclePhysics();
-		}else if(LoaderControls != null && LoaderControls.connected_implement != null){
+		}
+		if(LoaderControls != null && LoaderControls.connected_implement != null){
 			LoaderControls.connected_implement.gameObject.GetComponent<Rigidbody>().isKinematic = false;
 		}
 

@@ -354,6 +354,9 @@ namespace Game.Tests
 			Assert.True(bought.using_duals);
 			Assert.Equal(2, bought.EO.saved_color);
 			Assert.True(LC.IC.customizationPurchased.activeSelf);
+			// a prefab without options is still shown on a free lot
+			Assert.DoesNotContain("error", Run("tap InterfaceController.DealershipSelectEquipment FUSA_Round_Bale_Hay", "frames 1"));
+			Assert.True(Vector3.Distance(LC.DLC.lot_spaces[1].position, Preview.transform.position) < 0.1f);
 
 			Run("tap InterfaceController.DealershipOpenClosePanel False", "frames 1");
 			Assert.False(LC.DLC.camera.gameObject.activeSelf);
@@ -415,6 +418,11 @@ namespace Game.Tests
 			Run("tap InterfaceController.ButtonEquipmentTowHome", "frames 1");
 			Assert.Equal(31150f, Money());
 			Assert.Equal(new Vector3(322, 25, 300), Wagon.transform.position);
+			// without a dealership tag it is not sold, and nothing is paid
+			Wagon.EO.EquipmentTag = string.Empty;
+			Run("tap InterfaceController.SellVehicleMap", "frames 1");
+			Assert.Equal(31150f, Money());
+			Assert.Contains(Wagon, LC.Implements);
 
 			// off the map: home for free
 			combine.transform.position = new Vector3(1030, 25, 500);

@@ -211,6 +211,16 @@ namespace Game.Tests
 			Run("tap InterfaceController.ButtonHireWorker", "frames 20");
 			Assert.True(!tractor.hired_worker && !plow.is_active && edges.childCount == 4);
 			Assert.Equal(money - 100f / 60 * 5, LC.PlayerMoney, 1);
+
+			// where the top edge ends short of the bottom edge, the last pass has only its bottom point: along the field and across it
+			F6.WaypointTop.GetChild(21).SetParent(null);
+			F6.WaypointRight.GetChild(21).SetParent(null);
+			Run("tap InterfaceController.ButtonHireWorker", "frames 2");
+			Assert.True(tractor.hired_worker && (edges.childCount - 4) % 3 == 1);
+			Run("tap InterfaceController.ButtonHireWorker", "frames 2");
+			tractor.transform.rotation = Quaternion.Euler(0, 90, 0);
+			Run("tap InterfaceController.ButtonHireWorker", "frames 2");
+			Assert.True(tractor.hired_worker && (edges.childCount - 4) % 3 == 1);
 		}
 
 		[Fact]

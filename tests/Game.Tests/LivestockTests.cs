@@ -435,6 +435,7 @@ namespace Game.Tests
 			Assert.Equal(0, mother.pregnancy);
 			Assert.Equal(Animal.AnimalSex.cow, mother.animal_sex);
 			Assert.Equal(4, mother.child_id.Length);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<AnimalAI>(), a => a.name.StartsWith("Calf"));
 			string calf = mother.child_id;
 			int herd = BC.cows.Count;
 			mother.child_age = 57595;

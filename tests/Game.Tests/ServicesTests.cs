@@ -62,6 +62,7 @@ namespace Game.Tests
 			Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(Data, "PlayerMoney"))), CloudOnce.CloudVariables.PlayerMoney);
 			Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(Data, "vehicles.txt"))), CloudOnce.CloudVariables.vehicles);
 			Assert.Equal("0,0,0,0,0,1,1,0,0,0,0,0,0,0,0,0", CloudOnce.CloudVariables.FieldsOwned);
+			Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(Data, "SquareBalesHay.txt"))), CloudOnce.CloudVariables.SquareBalesHay);
 
 			LevelController lc = LC;
 			Run("tap LevelController.SubtractMoney 1000");
@@ -280,6 +281,14 @@ namespace Game.Tests
 			elevation.heightmap.SetPixel(100, 100, Color.white);
 			Run("frames 1");
 			Assert.Equal(25.2f, elevation.sphere.position.y, 3);
+			// over a field away from the origin it reads that field's own cell under the wheel
+			elevation.field = f6;
+			elevation.field_offset = f6.map_offset;
+			f6.foliage_type[54, 98] = FieldController.CropType.none;
+			elevation.wheel.position = new Vector3(310, 25.5f, 610);
+			elevation.heightmap.SetPixel(54, 98, Color.white);
+			Run("frames 1");
+			Assert.Equal(25.2f, elevation.sphere.position.y, 3);
 
 			// TextureCreator filled its texture with the rotation colour (45 degrees)
 			Color c = ((TextureCreator)Shell.One("TextureCreator")).field_texture.GetPixel(300, 200);
@@ -296,6 +305,7 @@ namespace Game.Tests
 			mark.transform.rotation = Quaternion.Euler(0, 90, 0);
 			test.triggers = test1.triggers = new Collider[] { box };
 			LC.Player.transform.position = new Vector3(100, 26, 100);
+			LC.Player.transform.rotation = Quaternion.Euler(0, 90, 0);
 			for (int i = 0; i < 300 && (test.texture2.GetPixel(110, 95).r < 0.9f || test1.texture2.GetPixel(168, 108).g < 0.9f); i++) {
 				Thread.Sleep(5);
 				Run("frames 1");
@@ -306,6 +316,8 @@ namespace Game.Tests
 			Assert.Equal(new Color32(255, 127, 255, 0), (Color32)test.texture.GetPixel(168, 108));
 			Assert.Equal(new Color32(128, 255, 0, 0), (Color32)test.texture.GetPixel(20, 20));
 			Assert.Equal(new Color32(0, 255, 0, 0), (Color32)test1.texture2.GetPixel(168, 108));
+			// Test1 keeps the player's heading there, whole degrees (90)
+			Assert.Equal(new Color32(255, 127, 255, 0), (Color32)test1.texture.GetPixel(168, 108));
 			Assert.Equal(new Color32(255, 0, 0, 0), (Color32)test1.texture2.GetPixel(20, 20));
 		}
 
@@ -366,6 +378,8 @@ namespace Game.Tests
 			Assert.Equal(Vector3.zero, lap[0]);
 			Assert.Equal(new Vector3(0, 1 / 3f, 0), lap[1]);
 			Assert.Equal(1 / 3f, SmoothFilter.hcFilter(m.vertices, m.vertices, m.triangles, 0.5f, 0.5f)[0].y, 4);
+			// HC weighs in the previous pass: from the Laplacian result it is pulled back less
+			Assert.Equal(1 / 6f, SmoothFilter.hcFilter(m.vertices, lap, m.triangles, 0.5f, 0.5f)[0].y, 4);
 		}
 	}
 }

@@ -267,6 +267,14 @@ namespace Game.Tests
 			Assert.Equal("quadrant0", Print("InterfaceController.map_quadrant_image.sprite"));
 			Assert.Equal(new Color32(255, 235, 4, 255), (Color32)IC.map_texture.GetPixel(300, 300));
 			Assert.True(Shown("InterfaceController.player.gameObject"));
+
+			// a slot with no field is painted black, the field beside it in its colours
+			FieldController f4 = LC.FieldControllers[4];
+			LC.FieldControllers[4] = null;
+			Assert.DoesNotContain("error", Run("tap InterfaceController.ButtonMapFieldType 1"));
+			Assert.Equal(new Color32(0, 0, 0, 255), (Color32)IC.map_texture.GetPixel(300, 5));
+			Assert.Equal(new Color32(255, 235, 4, 255), (Color32)IC.map_texture.GetPixel(300, 300));
+			LC.FieldControllers[4] = f4;
 		}
 
 		// ---- J41 ----
