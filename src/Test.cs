@@ -191,7 +191,7 @@ public class Test : MonoBehaviour {
 				
 				if (update_timer > update_timer_limit && (GTThread == null || !GTThread.IsAlive))
 				{
-					rotation2 = (byte[,,])rotation.Clone();
+					Buffer.BlockCopy(rotation, 0, rotation2, 0, rotation.Length);
 					StartThread();
 					update_timer = 0;
 				}

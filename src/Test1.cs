@@ -142,7 +142,7 @@ public class Test1 : MonoBehaviour {
 				
 				if (update_timer > update_timer_limit && (GTThread == null || !GTThread.IsAlive))
 				{
-					rotation2 = (byte[,,])rotation.Clone();
+					System.Buffer.BlockCopy(rotation, 0, rotation2, 0, rotation.Length);
 					StartThread();
 					update_timer = 0;
 				}
