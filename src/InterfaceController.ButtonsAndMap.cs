@@ -477,7 +477,7 @@ using UnityStandardAssets.CrossPlatformInput;
                 return;
             }
 
-            Vector2 player_pos_adjusted = (Vector2)PlayerQuadrant();
+            Vector2 player_pos_adjusted = PlayerQuadrant();
 
             if (player_quadrant == map_quadrant)
             {
@@ -625,7 +625,7 @@ using UnityStandardAssets.CrossPlatformInput;
                                     }
                                     else
                                     {
-                                        map_colors[(x + (y * 512))] = Color32.Lerp(Color.clear, Color.green, (float)LC.FieldControllers[field_index].growth_data[(int)field_pos_adjusted.x, (int)field_pos_adjusted.y, 2] / 1000f);
+                                        map_colors[(x + (y * 512))] = Color32.Lerp(Color.clear, Color.green, LC.FieldControllers[field_index].growth_data[(int)field_pos_adjusted.x, (int)field_pos_adjusted.y, 2] / 1000f);
                                     }
                                 }
                                 else if(map_field_type == 1) // crop type

@@ -604,7 +604,7 @@ public partial class InterfaceController : MonoBehaviour
 
 	public void SetSteeringMethod(int value)
 	{
-		steeringMethod = Mathf.RoundToInt ((float)value);
+		steeringMethod = Mathf.RoundToInt (value);
 	}
 
 	public void SetEasyMudToggle(bool value)
@@ -639,7 +639,7 @@ public partial class InterfaceController : MonoBehaviour
 
 	public void SetGraphicsQuality(int value)
 	{
-		int quality = Mathf.RoundToInt ((float)value);
+		int quality = Mathf.RoundToInt (value);
 		qualityLevel = quality;
 		if(QualitySettings.GetQualityLevel() != quality)
 		{

@@ -356,10 +356,10 @@ public partial class InterfaceController : MonoBehaviour
         LC = GameObject.FindGameObjectWithTag("LevelController").GetComponent<LevelController>();
 
         //check aspect ratio for iphone x and other fancy phones
-        if (((float)Screen.width / (float)Screen.height) < 1.4f) //check for taller-than-16:9 ratio
+        if (((float)Screen.width / Screen.height) < 1.4f) //check for taller-than-16:9 ratio
         {
             is_fourthree = true;
-            MobileSteeringControls.GetComponent<RectTransform>().sizeDelta = new Vector2(((float)Screen.width / (float)Screen.height * 800f), 800);
+            MobileSteeringControls.GetComponent<RectTransform>().sizeDelta = new Vector2(((float)Screen.width / Screen.height * 800f), 800);
             LookTouchpad.GetComponent<RectTransform>().sizeDelta = new Vector2(555, 300);
             Header.GetComponent<RectTransform>().anchoredPosition -= new Vector2(80, 0);
         }
