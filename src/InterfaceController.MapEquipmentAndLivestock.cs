@@ -395,11 +395,11 @@ public partial class InterfaceController : MonoBehaviour
 
     public Transform FindHomeLotSpace()
     {
-        foreach (Transform transform in LC.homeLotSpaces)
+        foreach (Transform lot_space in LC.homeLotSpaces)
         {
-            if (!Physics.CheckBox(transform.position + Vector3.up * 1.5f, new Vector3(5f, 1f, 5f), Quaternion.identity))
+            if (!Physics.CheckBox(lot_space.position + Vector3.up * 1.5f, new Vector3(5f, 1f, 5f), Quaternion.identity))
             {
-                return transform;
+                return lot_space;
             }
         }
         return null;
