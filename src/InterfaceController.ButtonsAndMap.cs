@@ -544,8 +544,7 @@ using UnityStandardAssets.CrossPlatformInput;
 
                 int field_index = 0;
                 Vector2 field_pos_adjusted = Vector2.zero;
-                Color32 c1 = new Color32(49, 33, 26, 255);
-                Color32 c2 = new Color32(168, 144, 112, 255);
+                Color32 straw_color = new Color32(168, 144, 112, 255);
 
                 if(CropGrowthLegend.activeSelf)
                 {
@@ -621,7 +620,7 @@ using UnityStandardAssets.CrossPlatformInput;
 
                                     if (LC.FieldControllers[field_index].growth_data[(int)field_pos_adjusted.x, (int)field_pos_adjusted.y, 2] > 1000)
                                     {
-                                        map_colors[(x + (y * 512))] = c2;
+                                        map_colors[(x + (y * 512))] = straw_color;
                                     }
                                     else
                                     {
@@ -642,7 +641,7 @@ using UnityStandardAssets.CrossPlatformInput;
                                     }
                                     else if (LC.FieldControllers[field_index].foliage_type[(int)field_pos_adjusted.x, (int)field_pos_adjusted.y] == FieldController.CropType.wheat)
                                     {
-                                        map_colors[(x + (y * 512))] = c2;
+                                        map_colors[(x + (y * 512))] = straw_color;
                                     }
                                     else if (LC.FieldControllers[field_index].foliage_type[(int)field_pos_adjusted.x, (int)field_pos_adjusted.y] == FieldController.CropType.barley)
                                     {
