@@ -300,11 +300,11 @@ public partial class InterfaceController : MonoBehaviour
 				loading_menu_animal_loadbutton.GetComponentInChildren<Text> ().text = loading_animals ? "Buy: $" + price.ToString ("N0") : "Sell: " + price.ToString ("N0");
 			}
 			string anim_id = sorted [i].animal_id;
-			GameObject value = GameObject.Instantiate (loading_menu_animal_row);
-			value.GetComponentInChildren<Button> ().onClick.AddListener (() => LoadUnloadAnimalButtonMenu (anim_id));
-			value.transform.SetParent (loading_menu_animal_row_container.transform, false);
-			value.SetActive (true);
-			menu_animals_rows.Add (value);
+			GameObject row = GameObject.Instantiate (loading_menu_animal_row);
+			row.GetComponentInChildren<Button> ().onClick.AddListener (() => LoadUnloadAnimalButtonMenu (anim_id));
+			row.transform.SetParent (loading_menu_animal_row_container.transform, false);
+			row.SetActive (true);
+			menu_animals_rows.Add (row);
 		}
 	}
 

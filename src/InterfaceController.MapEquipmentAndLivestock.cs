@@ -662,10 +662,10 @@ public partial class InterfaceController : MonoBehaviour
             {
                 menu_animal_row_hunger_text.color = Color.black;
             }
-            var panel = Instantiate(menu_animal_row);
-            panel.transform.SetParent(menu_animal_row_container.transform, false);
-            panel.SetActive(true);
-            menu_animals_rows.Add(panel);
+            var row = Instantiate(menu_animal_row);
+            row.transform.SetParent(menu_animal_row_container.transform, false);
+            row.SetActive(true);
+            menu_animals_rows.Add(row);
         }
     }
 
