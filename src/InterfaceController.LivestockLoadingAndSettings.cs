@@ -322,31 +322,31 @@ public partial class InterfaceController : MonoBehaviour
 	public void LoadUnloadAnimalButtonMenu(string id)
 	{
 		Animal animal;
-		int source = 0;	//0, 1, 2
+		int trailer_load = 0;	//0 empty, 1 pigs, 2 cattle
 
 		if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count > 0)
 		{
 			if(LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals [0].animal_type == Animal.AnimalType.pig)
 			{
-				source = 1;
+				trailer_load = 1;
 			}
 			else
 			{
-				source = 2;
+				trailer_load = 2;
 			}
 		}
 
 		if(loading_animals)
 		{
 			if
-				(source == 1 && LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count == (LC.current_vehicle.connected_implement.max_animals * 3)
-				|| source == 2 && LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count == LC.current_vehicle.connected_implement.max_animals)
+				(trailer_load == 1 && LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count == (LC.current_vehicle.connected_implement.max_animals * 3)
+				|| trailer_load == 2 && LC.current_vehicle.connected_implement.GetComponent<TrailerController> ().animals.Count == LC.current_vehicle.connected_implement.max_animals)
 			{
 				return;
 			}
 		}
 
-		if(loading_menu_animals_area_selection <= 1 && source != 2)	//hog pen
+		if(loading_menu_animals_area_selection <= 1 && trailer_load != 2)	//hog pen
 		{
 			if(loading_animals)
 			{
@@ -368,7 +368,7 @@ public partial class InterfaceController : MonoBehaviour
 				}
 			}
 		}
-		else if(loading_menu_animals_area_selection == 2 && source != 1)	//dairy barn
+		else if(loading_menu_animals_area_selection == 2 && trailer_load != 1)	//dairy barn
 		{
 			if(loading_animals)
 			{
@@ -389,7 +389,7 @@ public partial class InterfaceController : MonoBehaviour
 				}
 			}
 		}
-		else if((loading_menu_animals_area_selection == 3 || loading_menu_animals_area_selection == 4) && source != 1)	//feedlot
+		else if((loading_menu_animals_area_selection == 3 || loading_menu_animals_area_selection == 4) && trailer_load != 1)	//feedlot
 		{
 			if(loading_animals)
 			{
@@ -423,9 +423,9 @@ public partial class InterfaceController : MonoBehaviour
 				}
 			}
 		}
-		else if((loading_menu_animals_area_selection == 5 || loading_menu_animals_area_selection == 6 || loading_menu_animals_area_selection == 7) && source != 1)
+		else if((loading_menu_animals_area_selection == 5 || loading_menu_animals_area_selection == 6 || loading_menu_animals_area_selection == 7) && trailer_load != 1)
 		{
-			if(loading_animals && source != 1)
+			if(loading_animals && trailer_load != 1)
 			{
 				animal = LC.BC.cows.Find(x => x.animal_id.Contains(id));
 				if(animal != null && animal.barn_number == loading_menu_animals_area_selection - 5)
@@ -462,7 +462,7 @@ public partial class InterfaceController : MonoBehaviour
 				animal = LC.LYC.lyc_animals.Find(x => x.animal_id.Contains(id));
 				if(animal != null)
 				{
-					if(source == 0 || (source == 1 && animal.animal_type == Animal.AnimalType.pig) || (source == 2 && animal.animal_type != Animal.AnimalType.pig))
+					if(trailer_load == 0 || (trailer_load == 1 && animal.animal_type == Animal.AnimalType.pig) || (trailer_load == 2 && animal.animal_type != Animal.AnimalType.pig))
 					{
 						if(LC.LYC.BuyAnimal (animal))
 						{
