@@ -529,17 +529,17 @@ public partial class InterfaceController : MonoBehaviour
 				return;
 			}
 		}
-		int value2 = Mathf.RoundToInt (value);
-		cropSpeed = value2;
-		if(value2 == 1)
+		int speed_level = Mathf.RoundToInt (value);
+		cropSpeed = speed_level;
+		if(speed_level == 1)
 		{
 			LC.cropSpeed = 0.75f;
 		}
-		else if(value2 == 2)
+		else if(speed_level == 2)
 		{
 			LC.cropSpeed = 1f;
 		}
-		else if(value2 == 3)
+		else if(speed_level == 3)
 		{
 			LC.cropSpeed = 1.25f;
 		}
@@ -558,17 +558,17 @@ public partial class InterfaceController : MonoBehaviour
 				return;
 			}
 		}
-		int value2 = Mathf.RoundToInt (value);
-		animalSpeed = value2;
-		if(value2 == 1)
+		int speed_level = Mathf.RoundToInt (value);
+		animalSpeed = speed_level;
+		if(speed_level == 1)
 		{
 			LC.animalSpeed = 0.75f;
 		}
-		else if(value2 == 2)
+		else if(speed_level == 2)
 		{
 			LC.animalSpeed = 1f;
 		}
-		else if(value2 == 3)
+		else if(speed_level == 3)
 		{
 			LC.animalSpeed = 1.25f;
 		}
