@@ -181,16 +181,16 @@ public partial class InterfaceController : MonoBehaviour {
 			return weather_sunny;
 	}
 
-	public void DealershipSelectCategory(int s) {
+	public void DealershipSelectCategory(int category) {
 
 		for(int i=0; i<dealershipSelections.Length; i++) {
 
 			if(dealershipSelections[i] == null)
 				continue;
 
-			if(s != i && dealershipSelections[i].activeSelf)
+			if(category != i && dealershipSelections[i].activeSelf)
 				dealershipSelections[i].SetActive(false);
-			if(s == i && !dealershipSelections[i].activeSelf)
+			if(category == i && !dealershipSelections[i].activeSelf)
 				dealershipSelections[i].SetActive(true);
 		}
 	}
