@@ -415,19 +415,19 @@ public partial class InterfaceController : MonoBehaviour {
 		if(equipmentOptions.VC != null) {
 			if(LC.SubtractMoney(DealershipUpdatePrices())) {
 
-				GameObject temp		=	PhotonNetwork.Instantiate(equipmentOptions.EquipmentTag, equipmentOptions.transform.position, equipmentOptions.transform.rotation, 0);
-				EquipmentOptions option_temp	=	temp.GetComponent<EquipmentOptions>();
+				GameObject purchased		=	PhotonNetwork.Instantiate(equipmentOptions.EquipmentTag, equipmentOptions.transform.position, equipmentOptions.transform.rotation, 0);
+				EquipmentOptions purchased_options	=	purchased.GetComponent<EquipmentOptions>();
 
-				option_temp.saved_color		=	equipmentOptions.saved_color;
-				option_temp.saved_wheels	=	equipmentOptions.saved_wheels;
-				option_temp.saved_loader	=	equipmentOptions.saved_loader;
-				option_temp.saved_fuel_truck	=	equipmentOptions.saved_fuel_truck;
-				option_temp.saved_tracks	=	equipmentOptions.saved_tracks;
+				purchased_options.saved_color		=	equipmentOptions.saved_color;
+				purchased_options.saved_wheels	=	equipmentOptions.saved_wheels;
+				purchased_options.saved_loader	=	equipmentOptions.saved_loader;
+				purchased_options.saved_fuel_truck	=	equipmentOptions.saved_fuel_truck;
+				purchased_options.saved_tracks	=	equipmentOptions.saved_tracks;
 
-				StartCoroutine(option_temp.Initialize());
-				LC.Vehicles.Add(option_temp.VC);
+				StartCoroutine(purchased_options.Initialize());
+				LC.Vehicles.Add(purchased_options.VC);
 				if(LC.playing_multiplayer)
-					StartCoroutine(LC.MC.DealershipSyncEO(true, option_temp));
+					StartCoroutine(LC.MC.DealershipSyncEO(true, purchased_options));
 
 				Destroy(dealershipEquipmentSpawned);
 				dealershipEquipmentSpawned	=	null;
@@ -444,17 +444,17 @@ public partial class InterfaceController : MonoBehaviour {
 		}
 		else if(equipmentOptions.IC != null) {
 			if(LC.SubtractMoney(DealershipUpdatePrices())) {
-				GameObject temp		=	PhotonNetwork.Instantiate(equipmentOptions.EquipmentTag, equipmentOptions.transform.position, equipmentOptions.transform.rotation, 0);
-				EquipmentOptions option_temp	=	temp.GetComponent<EquipmentOptions>();
+				GameObject purchased		=	PhotonNetwork.Instantiate(equipmentOptions.EquipmentTag, equipmentOptions.transform.position, equipmentOptions.transform.rotation, 0);
+				EquipmentOptions purchased_options	=	purchased.GetComponent<EquipmentOptions>();
 
-				option_temp.saved_color		=	equipmentOptions.saved_color;
-				option_temp.saved_seedfert	=	equipmentOptions.saved_seedfert;
-				option_temp.saved_tracks	=	equipmentOptions.saved_tracks;
+				purchased_options.saved_color		=	equipmentOptions.saved_color;
+				purchased_options.saved_seedfert	=	equipmentOptions.saved_seedfert;
+				purchased_options.saved_tracks	=	equipmentOptions.saved_tracks;
 
-				StartCoroutine(option_temp.Initialize());
-				LC.Implements.Add(option_temp.IC);
+				StartCoroutine(purchased_options.Initialize());
+				LC.Implements.Add(purchased_options.IC);
 				if(LC.playing_multiplayer)
-					StartCoroutine(LC.MC.DealershipSyncEO(false, option_temp));
+					StartCoroutine(LC.MC.DealershipSyncEO(false, purchased_options));
 
 				Destroy(dealershipEquipmentSpawned);
 				dealershipEquipmentSpawned	=	null;
