@@ -1390,11 +1390,11 @@ public class LevelController : MonoBehaviour {
 		
 			for(int vcount=0; vcount < uidsList.Length; vcount++) {
 				try {
-					if(!(reader.TagExists(uidsList[vcount] + "_PATH") && ((string)(reader.Read<string>(uidsList[vcount] + "_PATH"))).ToString().Length > 2)) {
+					if(!(reader.TagExists(uidsList[vcount] + "_PATH") && reader.Read<string>(uidsList[vcount] + "_PATH").Length > 2)) {
 						continue;
 					}
 						
-					string FilePath = (string)(reader.Read<string>(uidsList[vcount] + "_PATH"));
+					string FilePath = reader.Read<string>(uidsList[vcount] + "_PATH");
 						
 					GameObject nv = PhotonNetwork.Instantiate(FilePath, Vector3.zero, Quaternion.identity, 0);
 						
@@ -1422,41 +1422,41 @@ public class LevelController : MonoBehaviour {
 						Destroy(wrapper);
 					}
 					if(reader.TagExists(uidsList[vcount] + "_CROP_TYPE")) {
-						v.crop_type = (FieldController.CropType)(reader.Read<FieldController.CropType>(uidsList[vcount] + "_CROP_TYPE"));
+						v.crop_type = reader.Read<FieldController.CropType>(uidsList[vcount] + "_CROP_TYPE");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_STORAGE")) {
-						v.storage = (int)(reader.Read<int>(uidsList[vcount] + "_STORAGE"));
+						v.storage = reader.Read<int>(uidsList[vcount] + "_STORAGE");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_MOISTURE_LEVEL")) {
-						v.moisture_level = (float)(reader.Read<float>(uidsList[vcount] + "_MOISTURE_LEVEL"));
+						v.moisture_level = reader.Read<float>(uidsList[vcount] + "_MOISTURE_LEVEL");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_FUEL_LEVEL")) {
-						v.fuel_level = (float)(reader.Read<float>(uidsList[vcount] + "_FUEL_LEVEL"));
+						v.fuel_level = reader.Read<float>(uidsList[vcount] + "_FUEL_LEVEL");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_DIRT_LEVEL")) {
-						v.dirt_level = (float)(reader.Read<float>(uidsList[vcount] + "_DIRT_LEVEL"));
+						v.dirt_level = reader.Read<float>(uidsList[vcount] + "_DIRT_LEVEL");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_AGE")) {
-						v.age = (float)(reader.Read<float>(uidsList[vcount] + "_AGE"));
+						v.age = reader.Read<float>(uidsList[vcount] + "_AGE");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_COLOR")) {
-						v.EO.saved_color = (int)(reader.Read<int>(uidsList[vcount] + "_COLOR"));
+						v.EO.saved_color = reader.Read<int>(uidsList[vcount] + "_COLOR");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_WHEELS")) {
-						v.EO.saved_wheels = (int)(reader.Read<int>(uidsList[vcount] + "_WHEELS"));
+						v.EO.saved_wheels = reader.Read<int>(uidsList[vcount] + "_WHEELS");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_LOADER")) {
-						v.EO.saved_loader = (bool)(reader.Read<bool>(uidsList[vcount] + "_LOADER"));
+						v.EO.saved_loader = reader.Read<bool>(uidsList[vcount] + "_LOADER");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_FUEL_TRUCK")) {
-						v.EO.saved_fuel_truck = (bool)(reader.Read<bool>(uidsList[vcount] + "_FUEL_TRUCK"));
+						v.EO.saved_fuel_truck = reader.Read<bool>(uidsList[vcount] + "_FUEL_TRUCK");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_TRACKS")) {
-						v.EO.saved_tracks = (bool)(reader.Read<bool>(uidsList[vcount] + "_TRACKS"));
+						v.EO.saved_tracks = reader.Read<bool>(uidsList[vcount] + "_TRACKS");
 					}
 					
 					if(reader.TagExists(uidsList[vcount] + "_CONNECTED_IMPLEMENT")) {
-						v.UID_IMPLEMENT = (string)(reader.Read<string>(uidsList[vcount] + "_CONNECTED_IMPLEMENT"));
+						v.UID_IMPLEMENT = reader.Read<string>(uidsList[vcount] + "_CONNECTED_IMPLEMENT");
 					}
 					
 					StartCoroutine(v.EO.Initialize());
@@ -1574,11 +1574,11 @@ public class LevelController : MonoBehaviour {
 		
 			for(int vcount=0; vcount < uidsList.Length; vcount++) {
 				try {
-					if(!(reader.TagExists(uidsList[vcount] + "_PATH") && ((string)(reader.Read<string>(uidsList[vcount] + "_PATH"))).ToString().Length > 2)) {
+					if(!(reader.TagExists(uidsList[vcount] + "_PATH") && reader.Read<string>(uidsList[vcount] + "_PATH").Length > 2)) {
 						continue;
 					}
 						
-					string FilePath = (string)(reader.Read<string>(uidsList[vcount] + "_PATH"));
+					string FilePath = reader.Read<string>(uidsList[vcount] + "_PATH");
 					
 					if(FilePath.Length == 0) {
 						continue;
@@ -1610,28 +1610,28 @@ public class LevelController : MonoBehaviour {
 					}
 
 					if(reader.TagExists(uidsList[vcount] + "_CROP_TYPE")) {
-						i.crop_type = (FieldController.CropType)(reader.Read<FieldController.CropType>(uidsList[vcount] + "_CROP_TYPE"));
+						i.crop_type = reader.Read<FieldController.CropType>(uidsList[vcount] + "_CROP_TYPE");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_STORAGE")) {
-						i.storage = (int)(reader.Read<int>(uidsList[vcount] + "_STORAGE"));
+						i.storage = reader.Read<int>(uidsList[vcount] + "_STORAGE");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_MOISTURE_LEVEL")) {
-						i.moisture_level = (float)(reader.Read<float>(uidsList[vcount] + "_MOISTURE_LEVEL"));
+						i.moisture_level = reader.Read<float>(uidsList[vcount] + "_MOISTURE_LEVEL");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_AGE")) {
-						i.age = (float)(reader.Read<float>(uidsList[vcount] + "_AGE"));
+						i.age = reader.Read<float>(uidsList[vcount] + "_AGE");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_DIRT_LEVEL")) {
-						i.dirt_level = (float)(reader.Read<float>(uidsList[vcount] + "_DIRT_LEVEL"));
+						i.dirt_level = reader.Read<float>(uidsList[vcount] + "_DIRT_LEVEL");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_COLOR")) {
-						i.EO.saved_color = (int)(reader.Read<int>(uidsList[vcount] + "_COLOR"));
+						i.EO.saved_color = reader.Read<int>(uidsList[vcount] + "_COLOR");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_SEED_FERT")) {
-						i.EO.saved_seedfert = (bool)(reader.Read<bool>(uidsList[vcount] + "_SEED_FERT"));
+						i.EO.saved_seedfert = reader.Read<bool>(uidsList[vcount] + "_SEED_FERT");
 					}
 					if(reader.TagExists(uidsList[vcount] + "_TRACKS")) {
-						i.EO.saved_tracks = (bool)(reader.Read<bool>(uidsList[vcount] + "_TRACKS"));
+						i.EO.saved_tracks = reader.Read<bool>(uidsList[vcount] + "_TRACKS");
 					}
 					
 					//Get Trailer to load Mixer wagon and Animals
@@ -1640,16 +1640,16 @@ public class LevelController : MonoBehaviour {
 					//Load Mixer Wagon
 					if(t != null && t.is_mixer_wagon) {
 						if(reader.TagExists(uidsList[vcount] + "_mixer_hay")) {
-							t.mixer_hay = (float)(reader.Read<float>(uidsList[vcount] + "_mixer_hay"));
+							t.mixer_hay = reader.Read<float>(uidsList[vcount] + "_mixer_hay");
 						}
 						if(reader.TagExists(uidsList[vcount] + "_mixer_straw")) {
-							t.mixer_straw = (float)(reader.Read<float>(uidsList[vcount] + "_mixer_straw"));
+							t.mixer_straw = reader.Read<float>(uidsList[vcount] + "_mixer_straw");
 						}
 						if(reader.TagExists(uidsList[vcount] + "_mixer_silage")) {
-							t.mixer_silage = (float)(reader.Read<float>(uidsList[vcount] + "_mixer_silage"));
+							t.mixer_silage = reader.Read<float>(uidsList[vcount] + "_mixer_silage");
 						}
 						if(reader.TagExists(uidsList[vcount] + "_mixer_feed")) {
-							t.mixer_feed = (float)(reader.Read<float>(uidsList[vcount] + "_mixer_feed"));
+							t.mixer_feed = reader.Read<float>(uidsList[vcount] + "_mixer_feed");
 						}
 					}
 
@@ -1662,34 +1662,34 @@ public class LevelController : MonoBehaviour {
 								a.animal_id = animal_l[acount];
 								
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_child_id")) {
-									a.child_id = (string)(reader.Read<string>(uidsList[vcount] + "_" + animal_l[acount] + "_child_id"));
+									a.child_id = reader.Read<string>(uidsList[vcount] + "_" + animal_l[acount] + "_child_id");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_animal_type")) {
-									a.animal_type = (Animal.AnimalType)(reader.Read<Animal.AnimalType>(uidsList[vcount] + "_" + animal_l[acount] + "_animal_type"));
+									a.animal_type = reader.Read<Animal.AnimalType>(uidsList[vcount] + "_" + animal_l[acount] + "_animal_type");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_animal_sex")) {
-									a.animal_sex = (Animal.AnimalSex)(reader.Read<Animal.AnimalSex>(uidsList[vcount] + "_" + animal_l[acount] + "_animal_sex"));
+									a.animal_sex = reader.Read<Animal.AnimalSex>(uidsList[vcount] + "_" + animal_l[acount] + "_animal_sex");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_health")) {
-									a.health = (float)(reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_health"));
+									a.health = reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_health");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_hunger")) {
-									a.hunger = (float)(reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_hunger"));
+									a.hunger = reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_hunger");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_production")) {
-									a.production = (float)(reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_production"));
+									a.production = reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_production");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_age")) {
-									a.age = (float)(reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_age"));
+									a.age = reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_age");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_child_age")) {
-									a.child_age = (float)(reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_child_age"));
+									a.child_age = reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_child_age");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_pregnancy")) {
-									a.pregnancy = (float)(reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_pregnancy"));
+									a.pregnancy = reader.Read<float>(uidsList[vcount] + "_" + animal_l[acount] + "_pregnancy");
 								}
 								if(reader.TagExists(uidsList[vcount] + "_" + animal_l[acount] + "_barn_number")) {
-									a.barn_number = (int)(reader.Read<int>(uidsList[vcount] + "_" + animal_l[acount] + "_barn_number"));
+									a.barn_number = reader.Read<int>(uidsList[vcount] + "_" + animal_l[acount] + "_barn_number");
 								}
 								
 								t.animals.Add(a);
@@ -1779,7 +1779,7 @@ public class LevelController : MonoBehaviour {
 				if(ES2.Exists("field_" + fcount + ".txt")) {
 					using(ES2Reader reader = ES2Reader.Create("field_" + fcount + ".txt")) {
 						if(reader.TagExists("is_purchased")) {
-							FieldControllers[fcount].is_purchased = (bool)(reader.Read<bool>("is_purchased"));
+							FieldControllers[fcount].is_purchased = reader.Read<bool>("is_purchased");
 						}
 						
 						if(FieldControllers[fcount].purchase_transform != null && FieldControllers[fcount].is_purchased) {
@@ -1843,22 +1843,22 @@ public class LevelController : MonoBehaviour {
 		
 		using(ES2Reader reader = ES2Reader.Create("settings.txt")) {
 			if(reader.TagExists("timeSpeed")) {
-				IC.SetDaySpeed((float)(reader.Read<float>("timeSpeed")));
+				IC.SetDaySpeed(reader.Read<float>("timeSpeed"));
 			}
 			if(reader.TagExists("touchSensitivity")) {
-				IC.SetTouchSensitivity((float)(reader.Read<float>("touchSensitivity")));
+				IC.SetTouchSensitivity(reader.Read<float>("touchSensitivity"));
 			}
 			if(reader.TagExists("steeringMethod")) {
-				IC.SetupSteeringToggles((int)(reader.Read<int>("steeringMethod")));
+				IC.SetupSteeringToggles(reader.Read<int>("steeringMethod"));
 			}
 			if(reader.TagExists("EasyMud")) {
-				IC.SetEasyMudToggle((bool)(reader.Read<bool>("EasyMud")));
+				IC.SetEasyMudToggle(reader.Read<bool>("EasyMud"));
 			}
 			if(reader.TagExists("resolutionLevel")) {
-				IC.SetupResolution((int)(reader.Read<int>("resolutionLevel")));
+				IC.SetupResolution(reader.Read<int>("resolutionLevel"));
 			}
 			if(reader.TagExists("qualityLevel")) {
-				IC.SetupGraphicsQuality((int)((int)(reader.Read<int>("qualityLevel"))));
+				IC.SetupGraphicsQuality(reader.Read<int>("qualityLevel"));
 			}
 		}			
 	}
@@ -2245,7 +2245,7 @@ public class LevelController : MonoBehaviour {
 				using(ES2Reader reader = ES2Reader.Create("WoodsOneLogTrees.txt")) {
 					for(int i=0; i < WoodsOneLogTreesRoot.childCount; i++) {
 						if(reader.TagExists("tree_"+i)) {
-							WoodsOneLogTreesRoot.GetChild(i).gameObject.SetActive((bool)(reader.Read<bool>("tree_" + i)));
+							WoodsOneLogTreesRoot.GetChild(i).gameObject.SetActive(reader.Read<bool>("tree_" + i));
 						}
 					}
 				}
@@ -2260,7 +2260,7 @@ public class LevelController : MonoBehaviour {
 				using(ES2Reader reader = ES2Reader.Create("WoodsTwoLogTrees.txt")) {
 					for(int i=0; i < WoodsTwoLogTreesRoot.childCount; i++) {
 						if(reader.TagExists("tree_"+i)) {
-							WoodsTwoLogTreesRoot.GetChild(i).gameObject.SetActive((bool)(reader.Read<bool>("tree_" + i)));
+							WoodsTwoLogTreesRoot.GetChild(i).gameObject.SetActive(reader.Read<bool>("tree_" + i));
 						}
 					}
 				}
@@ -2302,30 +2302,30 @@ public class LevelController : MonoBehaviour {
 		}
 		using(ES2Reader reader = ES2Reader.Create("weather.txt")) {
 			if(reader.TagExists("globalMoisture")) {
-				globalMoisture = (float)(reader.Read<float>("globalMoisture"));
+				globalMoisture = reader.Read<float>("globalMoisture");
 			}
 			if(reader.TagExists("shader_snow_level")) {
-				shader_snow_level = (float)(reader.Read<float>("shader_snow_level"));
+				shader_snow_level = reader.Read<float>("shader_snow_level");
 			}
 			if(reader.TagExists("minuteCounter")) {
-				weather.startTimeMinute = (int)(reader.Read<int>("minuteCounter"));
+				weather.startTimeMinute = reader.Read<int>("minuteCounter");
 			}
 			if(reader.TagExists("Hour")) {
-				weather.startTimeHour = (float)(reader.Read<float>("Hour"));
+				weather.startTimeHour = reader.Read<float>("Hour");
 			}
 			if(reader.TagExists("dayCounter")) {
-				weather.dayCounter = (int)(reader.Read<int>("dayCounter"));
-				weather.UWF.current_day = (int)(reader.Read<int>("dayCounter"));
+				weather.dayCounter = reader.Read<int>("dayCounter");
+				weather.UWF.current_day = reader.Read<int>("dayCounter");
 			} else {
 				weather.UWF.current_day = 1;
 			}
 			if(reader.TagExists("monthCounter")) {
-				weather.monthCounter = (int)(reader.Read<int>("monthCounter"));
-				weather.UWF.current_month = (int)(reader.Read<int>("monthCounter"));
+				weather.monthCounter = reader.Read<int>("monthCounter");
+				weather.UWF.current_month = reader.Read<int>("monthCounter");
 			}
 			if(reader.TagExists("yearCounter")) {
-				weather.yearCounter = (int)(reader.Read<int>("yearCounter"));
-				weather.UWF.current_year = (int)(reader.Read<int>("yearCounter"));
+				weather.yearCounter = reader.Read<int>("yearCounter");
+				weather.UWF.current_year = reader.Read<int>("yearCounter");
 			}
 			
 			if(reader.TagExists("Weather_YearWeather")) {
@@ -2386,7 +2386,7 @@ public class LevelController : MonoBehaviour {
 		
 		using(ES2Reader reader = ES2Reader.Create("market.txt")) {
 			if(reader.TagExists("market_update_timer")) {
-				GrainElevator.update_timer = (float)(reader.Read<float>("market_update_timer"));
+				GrainElevator.update_timer = reader.Read<float>("market_update_timer");
 			}
 			if(reader.TagExists("corn_multiplier")) {
 				GrainElevator.corn_multiplier = reader.ReadArray<float>("corn_multiplier");
@@ -2408,63 +2408,63 @@ public class LevelController : MonoBehaviour {
 			}
 			
 			if(reader.TagExists("corn_qty_multiplier")) {
-				GrainElevator.corn_qty_multiplier = (float)(reader.Read<float>("corn_qty_multiplier"));
+				GrainElevator.corn_qty_multiplier = reader.Read<float>("corn_qty_multiplier");
 			}
 			if(reader.TagExists("soybeans_qty_multiplier")) {
-				GrainElevator.soybeans_qty_multiplier = (float)(reader.Read<float>("soybeans_qty_multiplier"));
+				GrainElevator.soybeans_qty_multiplier = reader.Read<float>("soybeans_qty_multiplier");
 			}
 			if(reader.TagExists("wheat_qty_multiplier")) {
-				GrainElevator.wheat_qty_multiplier = (float)(reader.Read<float>("wheat_qty_multiplier"));
+				GrainElevator.wheat_qty_multiplier = reader.Read<float>("wheat_qty_multiplier");
 			}
 			if(reader.TagExists("barley_qty_multiplier")) {
-				GrainElevator.barley_qty_multiplier = (float)(reader.Read<float>("barley_qty_multiplier"));
+				GrainElevator.barley_qty_multiplier = reader.Read<float>("barley_qty_multiplier");
 			}
 			if(reader.TagExists("feed_qty_multiplier")) {
-				GrainElevator.feed_qty_multiplier = (float)(reader.Read<float>("feed_qty_multiplier"));
+				GrainElevator.feed_qty_multiplier = reader.Read<float>("feed_qty_multiplier");
 			}
 			if(reader.TagExists("milk_qty_multiplier")) {
-				GrainElevator.milk_qty_multiplier = (float)(reader.Read<float>("milk_qty_multiplier"));
+				GrainElevator.milk_qty_multiplier = reader.Read<float>("milk_qty_multiplier");
 			}
 			
 			if(reader.TagExists("corn_dir")) {
-				GrainElevator.corn_dir = (Vector2)(reader.Read<Vector2>("corn_dir"));
+				GrainElevator.corn_dir = reader.Read<Vector2>("corn_dir");
 			}
 			if(reader.TagExists("sb_dir")) {
-				GrainElevator.sb_dir = (Vector2)(reader.Read<Vector2>("sb_dir"));
+				GrainElevator.sb_dir = reader.Read<Vector2>("sb_dir");
 			}
 			if(reader.TagExists("w_dir")) {
-				GrainElevator.w_dir = (Vector2)(reader.Read<Vector2>("w_dir"));
+				GrainElevator.w_dir = reader.Read<Vector2>("w_dir");
 			}
 			if(reader.TagExists("b_dir")) {
-				GrainElevator.b_dir = (Vector2)(reader.Read<Vector2>("b_dir"));
+				GrainElevator.b_dir = reader.Read<Vector2>("b_dir");
 			}
 			if(reader.TagExists("f_dir")) {
-				GrainElevator.f_dir = (Vector2)(reader.Read<Vector2>("f_dir"));
+				GrainElevator.f_dir = reader.Read<Vector2>("f_dir");
 			}
 			if(reader.TagExists("milk_dir")) {
-				GrainElevator.milk_dir = (Vector2)(reader.Read<Vector2>("milk_dir"));
+				GrainElevator.milk_dir = reader.Read<Vector2>("milk_dir");
 			}
 			
 			if(reader.TagExists("livestock_market_update_timer")) {
-				LYC.update_timer = (float)(reader.Read<float>("livestock_market_update_timer"));
+				LYC.update_timer = reader.Read<float>("livestock_market_update_timer");
 			}
 			if(reader.TagExists("beef_multiplier")) {
 				LYC.beef_multiplier = reader.ReadArray<float>("beef_multiplier");
 			}
 			if(reader.TagExists("beef_qty_multiplier")) {
-				LYC.beef_qty_multiplier = (float)(reader.Read<float>("beef_qty_multiplier"));
+				LYC.beef_qty_multiplier = reader.Read<float>("beef_qty_multiplier");
 			}
 			if(reader.TagExists("beef_dir")) {
-				LYC.beef_dir = (Vector2)(reader.Read<Vector2>("beef_dir"));
+				LYC.beef_dir = reader.Read<Vector2>("beef_dir");
 			}
 			if(reader.TagExists("pig_multiplier")) {
 				LYC.pig_multiplier = reader.ReadArray<float>("pig_multiplier");
 			}
 			if(reader.TagExists("pig_qty_multiplier")) {
-				LYC.pig_qty_multiplier = (float)(reader.Read<float>("pig_qty_multiplier"));
+				LYC.pig_qty_multiplier = reader.Read<float>("pig_qty_multiplier");
 			}
 			if(reader.TagExists("pig_dir")) {
-				LYC.pig_dir = (Vector2)(reader.Read<Vector2>("pig_dir"));
+				LYC.pig_dir = reader.Read<Vector2>("pig_dir");
 			}
 		}
 	}
@@ -2493,29 +2493,29 @@ public class LevelController : MonoBehaviour {
 		
 		using(ES2Reader reader = ES2Reader.Create("grain_platform.txt")) {
 			if(reader.TagExists("storage_corn")) {
-				grain_platform.storage_corn = (int)(reader.Read<int>("storage_corn"));
+				grain_platform.storage_corn = reader.Read<int>("storage_corn");
 			}
 			if(reader.TagExists("storage_soybeans")) {
-				grain_platform.storage_soybeans = (int)(reader.Read<int>("storage_soybeans"));
+				grain_platform.storage_soybeans = reader.Read<int>("storage_soybeans");
 			}
 			if(reader.TagExists("storage_wheat")) {
-				grain_platform.storage_wheat = (int)(reader.Read<int>("storage_wheat"));
+				grain_platform.storage_wheat = reader.Read<int>("storage_wheat");
 			}
 			if(reader.TagExists("storage_barley")) {
-				grain_platform.storage_barley = (int)(reader.Read<int>("storage_barley"));
+				grain_platform.storage_barley = reader.Read<int>("storage_barley");
 			}
 			
 			if(reader.TagExists("moisture_corn")) {
-				grain_platform.moisture_corn = (float)(reader.Read<float>("moisture_corn"));
+				grain_platform.moisture_corn = reader.Read<float>("moisture_corn");
 			}
 			if(reader.TagExists("moisture_soybeans")) {
-				grain_platform.moisture_soybeans = (float)(reader.Read<float>("moisture_soybeans"));
+				grain_platform.moisture_soybeans = reader.Read<float>("moisture_soybeans");
 			}
 			if(reader.TagExists("moisture_wheat")) {
-				grain_platform.moisture_wheat = (float)(reader.Read<float>("moisture_wheat"));
+				grain_platform.moisture_wheat = reader.Read<float>("moisture_wheat");
 			}
 			if(reader.TagExists("moisture_barley")) {
-				grain_platform.moisture_barley = (float)(reader.Read<float>("moisture_barley"));
+				grain_platform.moisture_barley = reader.Read<float>("moisture_barley");
 			}
 		}
 	}
@@ -2572,7 +2572,7 @@ public class LevelController : MonoBehaviour {
 		
 		using(ES2Reader reader = ES2Reader.Create("feedlot.txt")) {
 			if(reader.TagExists("is_purchased")) {
-				FLC.is_purchased = (bool)(reader.Read<bool>("is_purchased"));
+				FLC.is_purchased = reader.Read<bool>("is_purchased");
 			}
 			
 			if(FLC.purchase_transform != null && FLC.is_purchased) {
@@ -2589,34 +2589,34 @@ public class LevelController : MonoBehaviour {
 						_a.animal_id = animal_l[acount];
 						
 						if(reader.TagExists(animal_l[acount] + "_child_id")) {
-							_a.child_id = (string)(reader.Read<string>(animal_l[acount] + "_child_id"));
+							_a.child_id = reader.Read<string>(animal_l[acount] + "_child_id");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_type")) {
-							_a.animal_type = (Animal.AnimalType)(reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type"));
+							_a.animal_type = reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_sex")) {
-							_a.animal_sex = (Animal.AnimalSex)(reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex"));
+							_a.animal_sex = reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex");
 						}
 						if(reader.TagExists(animal_l[acount] + "_health")) {
-							_a.health = (float)(reader.Read<float>(animal_l[acount] + "_health"));
+							_a.health = reader.Read<float>(animal_l[acount] + "_health");
 						}
 						if(reader.TagExists(animal_l[acount] + "_hunger")) {
-							_a.hunger = (float)(reader.Read<float>(animal_l[acount] + "_hunger"));
+							_a.hunger = reader.Read<float>(animal_l[acount] + "_hunger");
 						}
 						if(reader.TagExists(animal_l[acount] + "_production")) {
-							_a.production = (float)(reader.Read<float>(animal_l[acount] + "_production"));
+							_a.production = reader.Read<float>(animal_l[acount] + "_production");
 						}
 						if(reader.TagExists(animal_l[acount] + "_age")) {
-							_a.age = (float)(reader.Read<float>(animal_l[acount] + "_age"));
+							_a.age = reader.Read<float>(animal_l[acount] + "_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_child_age")) {
-							_a.child_age = (float)(reader.Read<float>(animal_l[acount] + "_child_age"));
+							_a.child_age = reader.Read<float>(animal_l[acount] + "_child_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_pregnancy")) {
-							_a.pregnancy = (float)(reader.Read<float>(animal_l[acount] + "_pregnancy"));
+							_a.pregnancy = reader.Read<float>(animal_l[acount] + "_pregnancy");
 						}
 						if(reader.TagExists(animal_l[acount] + "_barn_number")) {
-							_a.barn_number = (int)(reader.Read<int>(animal_l[acount] + "_barn_number"));
+							_a.barn_number = reader.Read<int>(animal_l[acount] + "_barn_number");
 						}
 						
 						FLC.AddAnimal(_a);
@@ -2641,10 +2641,10 @@ public class LevelController : MonoBehaviour {
 				FLC.feed_mound_quality2 = reader.ReadArray<float>("feed_mound_quality2");
 			}
 			if(reader.TagExists("manure_level")) {
-				FLC.manure_level = (float)(reader.Read<float>("manure_level"));
+				FLC.manure_level = reader.Read<float>("manure_level");
 			}
 			if(reader.TagExists("storage_feedbins")) {
-				FLC.storage_feedbins = (int)(reader.Read<int>("storage_feedbins"));
+				FLC.storage_feedbins = reader.Read<int>("storage_feedbins");
 			}
 				
 			if(reader.TagExists("manure_mesh_verts_1")) {
@@ -2714,7 +2714,7 @@ public class LevelController : MonoBehaviour {
 		
 		using(ES2Reader reader = ES2Reader.Create("dairyfarm.txt")) {
 			if(reader.TagExists("is_purchased")) {
-				DFC.is_purchased = (bool)(reader.Read<bool>("is_purchased"));
+				DFC.is_purchased = reader.Read<bool>("is_purchased");
 			}
 			
 			if(DFC.purchase_transform != null && DFC.is_purchased) {
@@ -2731,34 +2731,34 @@ public class LevelController : MonoBehaviour {
 						_a.animal_id = animal_l[acount];
 						
 						if(reader.TagExists(animal_l[acount] + "_child_id")) {
-							_a.child_id = (string)(reader.Read<string>(animal_l[acount] + "_child_id"));
+							_a.child_id = reader.Read<string>(animal_l[acount] + "_child_id");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_type")) {
-							_a.animal_type = (Animal.AnimalType)(reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type"));
+							_a.animal_type = reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_sex")) {
-							_a.animal_sex = (Animal.AnimalSex)(reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex"));
+							_a.animal_sex = reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex");
 						}
 						if(reader.TagExists(animal_l[acount] + "_health")) {
-							_a.health = (float)(reader.Read<float>(animal_l[acount] + "_health"));
+							_a.health = reader.Read<float>(animal_l[acount] + "_health");
 						}
 						if(reader.TagExists(animal_l[acount] + "_hunger")) {
-							_a.hunger = (float)(reader.Read<float>(animal_l[acount] + "_hunger"));
+							_a.hunger = reader.Read<float>(animal_l[acount] + "_hunger");
 						}
 						if(reader.TagExists(animal_l[acount] + "_production")) {
-							_a.production = (float)(reader.Read<float>(animal_l[acount] + "_production"));
+							_a.production = reader.Read<float>(animal_l[acount] + "_production");
 						}
 						if(reader.TagExists(animal_l[acount] + "_age")) {
-							_a.age = (float)(reader.Read<float>(animal_l[acount] + "_age"));
+							_a.age = reader.Read<float>(animal_l[acount] + "_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_child_age")) {
-							_a.child_age = (float)(reader.Read<float>(animal_l[acount] + "_child_age"));
+							_a.child_age = reader.Read<float>(animal_l[acount] + "_child_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_pregnancy")) {
-							_a.pregnancy = (float)(reader.Read<float>(animal_l[acount] + "_pregnancy"));
+							_a.pregnancy = reader.Read<float>(animal_l[acount] + "_pregnancy");
 						}
 						if(reader.TagExists(animal_l[acount] + "_barn_number")) {
-							_a.barn_number = (int)(reader.Read<int>(animal_l[acount] + "_barn_number"));
+							_a.barn_number = reader.Read<int>(animal_l[acount] + "_barn_number");
 						}
 						
 						DFC.AddAnimal(_a);
@@ -2777,13 +2777,13 @@ public class LevelController : MonoBehaviour {
 				DFC.feed_mound_quality = reader.ReadArray<float>("feed_mound_quality");
 			}
 			if(reader.TagExists("storage_feedbins")) {
-				DFC.storage_feedbins = (int)(reader.Read<int>("storage_feedbins"));
+				DFC.storage_feedbins = reader.Read<int>("storage_feedbins");
 			}
 			if(reader.TagExists("storage_silage")) {
-				DFC.storage_silage = (int)(reader.Read<int>("storage_silage"));
+				DFC.storage_silage = reader.Read<int>("storage_silage");
 			}
 			if(reader.TagExists("milk_storage")) {
-				DFC.milk_storage = (float)(reader.Read<float>("milk_storage"));
+				DFC.milk_storage = reader.Read<float>("milk_storage");
 			}
 			
 			if(reader.TagExists("manure_mesh_verts")) {
@@ -2840,7 +2840,7 @@ public class LevelController : MonoBehaviour {
 		
 		using(ES2Reader reader = ES2Reader.Create("hogbarns.txt")) {
 			if(reader.TagExists("is_purchased")) {
-				HBC.is_purchased = (bool)(reader.Read<bool>("is_purchased"));
+				HBC.is_purchased = reader.Read<bool>("is_purchased");
 			}
 			
 			if(HBC.purchase_transform != null && HBC.is_purchased) {
@@ -2857,34 +2857,34 @@ public class LevelController : MonoBehaviour {
 						_a.animal_id = animal_l[acount];
 						
 						if(reader.TagExists(animal_l[acount] + "_child_id")) {
-							_a.child_id = (string)(reader.Read<string>(animal_l[acount] + "_child_id"));
+							_a.child_id = reader.Read<string>(animal_l[acount] + "_child_id");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_type")) {
-							_a.animal_type = (Animal.AnimalType)(reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type"));
+							_a.animal_type = reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_sex")) {
-							_a.animal_sex = (Animal.AnimalSex)(reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex"));
+							_a.animal_sex = reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex");
 						}
 						if(reader.TagExists(animal_l[acount] + "_health")) {
-							_a.health = (float)(reader.Read<float>(animal_l[acount] + "_health"));
+							_a.health = reader.Read<float>(animal_l[acount] + "_health");
 						}
 						if(reader.TagExists(animal_l[acount] + "_hunger")) {
-							_a.hunger = (float)(reader.Read<float>(animal_l[acount] + "_hunger"));
+							_a.hunger = reader.Read<float>(animal_l[acount] + "_hunger");
 						}
 						if(reader.TagExists(animal_l[acount] + "_production")) {
-							_a.production = (float)(reader.Read<float>(animal_l[acount] + "_production"));
+							_a.production = reader.Read<float>(animal_l[acount] + "_production");
 						}
 						if(reader.TagExists(animal_l[acount] + "_age")) {
-							_a.age = (float)(reader.Read<float>(animal_l[acount] + "_age"));
+							_a.age = reader.Read<float>(animal_l[acount] + "_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_child_age")) {
-							_a.child_age = (float)(reader.Read<float>(animal_l[acount] + "_child_age"));
+							_a.child_age = reader.Read<float>(animal_l[acount] + "_child_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_pregnancy")) {
-							_a.pregnancy = (float)(reader.Read<float>(animal_l[acount] + "_pregnancy"));
+							_a.pregnancy = reader.Read<float>(animal_l[acount] + "_pregnancy");
 						}
 						if(reader.TagExists(animal_l[acount] + "_barn_number")) {
-							_a.barn_number = (int)(reader.Read<int>(animal_l[acount] + "_barn_number"));
+							_a.barn_number = reader.Read<int>(animal_l[acount] + "_barn_number");
 						}
 						
 						HBC.hogs.Add(_a);
@@ -2896,13 +2896,13 @@ public class LevelController : MonoBehaviour {
 				Debug.Log("No Animal IDs List!");
 			}
 			if(reader.TagExists("feed_level_barn0")) {
-				HBC.feed_level_barn0 = (float)(reader.Read<float>("feed_level_barn0"));
+				HBC.feed_level_barn0 = reader.Read<float>("feed_level_barn0");
 			}
 			if(reader.TagExists("feed_level_barn1")) {
-				HBC.feed_level_barn1 = (float)(reader.Read<float>("feed_level_barn1"));
+				HBC.feed_level_barn1 = reader.Read<float>("feed_level_barn1");
 			}
 			if(reader.TagExists("manure_level")) {
-				HBC.manure_level = (float)(reader.Read<float>("manure_level"));
+				HBC.manure_level = reader.Read<float>("manure_level");
 			}
 		}
 	}
@@ -2960,34 +2960,34 @@ public class LevelController : MonoBehaviour {
 						_a.animal_id = animal_l[acount];
 						
 						if(reader.TagExists(animal_l[acount] + "_child_id")) {
-							_a.child_id = (string)(reader.Read<string>(animal_l[acount] + "_child_id"));
+							_a.child_id = reader.Read<string>(animal_l[acount] + "_child_id");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_type")) {
-							_a.animal_type = (Animal.AnimalType)(reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type"));
+							_a.animal_type = reader.Read<Animal.AnimalType>(animal_l[acount] + "_animal_type");
 						}
 						if(reader.TagExists(animal_l[acount] + "_animal_sex")) {
-							_a.animal_sex = (Animal.AnimalSex)(reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex"));
+							_a.animal_sex = reader.Read<Animal.AnimalSex>(animal_l[acount] + "_animal_sex");
 						}
 						if(reader.TagExists(animal_l[acount] + "_health")) {
-							_a.health = (float)(reader.Read<float>(animal_l[acount] + "_health"));
+							_a.health = reader.Read<float>(animal_l[acount] + "_health");
 						}
 						if(reader.TagExists(animal_l[acount] + "_hunger")) {
-							_a.hunger = (float)(reader.Read<float>(animal_l[acount] + "_hunger"));
+							_a.hunger = reader.Read<float>(animal_l[acount] + "_hunger");
 						}
 						if(reader.TagExists(animal_l[acount] + "_production")) {
-							_a.production = (float)(reader.Read<float>(animal_l[acount] + "_production"));
+							_a.production = reader.Read<float>(animal_l[acount] + "_production");
 						}
 						if(reader.TagExists(animal_l[acount] + "_age")) {
-							_a.age = (float)(reader.Read<float>(animal_l[acount] + "_age"));
+							_a.age = reader.Read<float>(animal_l[acount] + "_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_child_age")) {
-							_a.child_age = (float)(reader.Read<float>(animal_l[acount] + "_child_age"));
+							_a.child_age = reader.Read<float>(animal_l[acount] + "_child_age");
 						}
 						if(reader.TagExists(animal_l[acount] + "_pregnancy")) {
-							_a.pregnancy = (float)(reader.Read<float>(animal_l[acount] + "_pregnancy"));
+							_a.pregnancy = reader.Read<float>(animal_l[acount] + "_pregnancy");
 						}
 						if(reader.TagExists(animal_l[acount] + "_barn_number")) {
-							_a.barn_number = (int)(reader.Read<int>(animal_l[acount] + "_barn_number"));
+							_a.barn_number = reader.Read<int>(animal_l[acount] + "_barn_number");
 						}
 						
 						BC.AddAnimal(_a);
@@ -2999,13 +2999,13 @@ public class LevelController : MonoBehaviour {
 				Debug.Log("No Animal IDs List!");
 			}
 			if(reader.TagExists("feed_level_feeder0")) {
-				BC.feed_level_feeder0 = (float)(reader.Read<float>("feed_level_feeder0"));
+				BC.feed_level_feeder0 = reader.Read<float>("feed_level_feeder0");
 			}
 			if(reader.TagExists("feed_level_feeder1")) {
-				BC.feed_level_feeder1 = (float)(reader.Read<float>("feed_level_feeder1"));
+				BC.feed_level_feeder1 = reader.Read<float>("feed_level_feeder1");
 			}
 			if(reader.TagExists("feed_level_feeder2")) {
-				BC.feed_level_feeder2 = (float)(reader.Read<float>("feed_level_feeder2"));
+				BC.feed_level_feeder2 = reader.Read<float>("feed_level_feeder2");
 			}
 		}
 	}
