@@ -2145,7 +2145,7 @@ public class LevelController : MonoBehaviour {
 					if(reader.TagExists("log_count") && reader.Read<int>("log_count") > 0) {
 						for(int i=0; i < reader.Read<int>("log_count"); i++) {
 							if(reader.TagExists("log_"+i)) {
-								GameObject rb = PhotonNetwork.Instantiate("FUSA_Medium_Log", Vector3.zero, Quaternion.identity, 0);
+								GameObject ml = PhotonNetwork.Instantiate("FUSA_Medium_Log", Vector3.zero, Quaternion.identity, 0);
 								
 								GameObject wrap = new GameObject();
 									
@@ -2153,16 +2153,16 @@ public class LevelController : MonoBehaviour {
 								
 								if(wrap.transform.position == Vector3.zero) {
 									wrap.transform.position = IC.FindHomeLotSpace().position;
-									rb.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
+									ml.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
 								} else {
-									rb.transform.position = wrap.transform.position;
-									rb.transform.rotation = wrap.transform.rotation;
-									rb.transform.localScale = wrap.transform.localScale;
+									ml.transform.position = wrap.transform.position;
+									ml.transform.rotation = wrap.transform.rotation;
+									ml.transform.localScale = wrap.transform.localScale;
 								}
 								
 								Destroy(wrap);
 								
-								MediumLogs.Add(rb.transform);
+								MediumLogs.Add(ml.transform);
 							}
 						}
 					}
@@ -2179,7 +2179,7 @@ public class LevelController : MonoBehaviour {
 					if(reader.TagExists("log_count") && reader.Read<int>("log_count") > 0) {
 						for(int i=0; i < reader.Read<int>("log_count"); i++) {
 							if(reader.TagExists("log_"+i)) {
-								GameObject rb = PhotonNetwork.Instantiate("FUSA_Large_Log", Vector3.zero, Quaternion.identity, 0);
+								GameObject ll = PhotonNetwork.Instantiate("FUSA_Large_Log", Vector3.zero, Quaternion.identity, 0);
 								
 								GameObject wrap = new GameObject();
 									
@@ -2187,16 +2187,16 @@ public class LevelController : MonoBehaviour {
 								
 								if(wrap.transform.position == Vector3.zero) {
 									wrap.transform.position = IC.FindHomeLotSpace().position;
-									rb.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
+									ll.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
 								} else {
-									rb.transform.position = wrap.transform.position;
-									rb.transform.rotation = wrap.transform.rotation;
-									rb.transform.localScale = wrap.transform.localScale;
+									ll.transform.position = wrap.transform.position;
+									ll.transform.rotation = wrap.transform.rotation;
+									ll.transform.localScale = wrap.transform.localScale;
 								}
 								
 								Destroy(wrap);
 								
-								LargeLogs.Add(rb.transform);
+								LargeLogs.Add(ll.transform);
 							}
 						}
 					}
