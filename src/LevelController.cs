@@ -1997,7 +1997,7 @@ public class LevelController : MonoBehaviour {
 					if(reader.TagExists("bale_count") && reader.Read<int>("bale_count") > 0) {
 						for(int i=0; i < reader.Read<int>("bale_count"); i++) {
 							if(reader.TagExists("bale_"+i)) {
-								GameObject rb = PhotonNetwork.Instantiate("FUSA_Square_Bale_Hay", Vector3.zero, Quaternion.identity, 0);
+								GameObject sb = PhotonNetwork.Instantiate("FUSA_Square_Bale_Hay", Vector3.zero, Quaternion.identity, 0);
 								
 								GameObject wrap = new GameObject();
 									
@@ -2005,16 +2005,16 @@ public class LevelController : MonoBehaviour {
 								
 								if(wrap.transform.position == Vector3.zero) {
 									wrap.transform.position = IC.FindHomeLotSpace().position;
-									rb.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
+									sb.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
 								} else {
-									rb.transform.position = wrap.transform.position;
-									rb.transform.rotation = wrap.transform.rotation;
-									rb.transform.localScale = wrap.transform.localScale;
+									sb.transform.position = wrap.transform.position;
+									sb.transform.rotation = wrap.transform.rotation;
+									sb.transform.localScale = wrap.transform.localScale;
 								}
 								
 								Destroy(wrap);
-								rb.transform.localScale = Vector3.one;
-								SquareBalesHay.Add(rb.transform);
+								sb.transform.localScale = Vector3.one;
+								SquareBalesHay.Add(sb.transform);
 							}
 						}
 					}
@@ -2031,7 +2031,7 @@ public class LevelController : MonoBehaviour {
 					if(reader.TagExists("bale_count") && reader.Read<int>("bale_count") > 0) {
 						for(int i=0; i < reader.Read<int>("bale_count"); i++) {
 							if(reader.TagExists("bale_"+i)) {
-								GameObject rb = PhotonNetwork.Instantiate("FUSA_Square_Bale_Straw", Vector3.zero, Quaternion.identity, 0);
+								GameObject sb = PhotonNetwork.Instantiate("FUSA_Square_Bale_Straw", Vector3.zero, Quaternion.identity, 0);
 								
 								GameObject wrap = new GameObject();
 									
@@ -2039,16 +2039,16 @@ public class LevelController : MonoBehaviour {
 								
 								if(wrap.transform.position == Vector3.zero) {
 									wrap.transform.position = IC.FindHomeLotSpace().position;
-									rb.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
+									sb.transform.position = new Vector3(wrap.transform.position.x, wrap.transform.position.y + 1, wrap.transform.position.z);
 								} else {
-									rb.transform.position = wrap.transform.position;
-									rb.transform.rotation = wrap.transform.rotation;
-									rb.transform.localScale = wrap.transform.localScale;
+									sb.transform.position = wrap.transform.position;
+									sb.transform.rotation = wrap.transform.rotation;
+									sb.transform.localScale = wrap.transform.localScale;
 								}
 								
 								Destroy(wrap);
-								rb.transform.localScale = Vector3.one;
-								SquareBalesStraw.Add(rb.transform);
+								sb.transform.localScale = Vector3.one;
+								SquareBalesStraw.Add(sb.transform);
 							}
 						}
 					}
