@@ -1333,11 +1333,11 @@ public class LevelController : MonoBehaviour {
 	public void SaveVehicles() {
 		//Save Vehicles
 		
-		int iii = 0;
+		int uid_index = 0;
 		string[] uidsList = new string[Vehicles.Count];
 		foreach(VehicleController v in Vehicles) {
-			uidsList[iii] = v.UID;
-			iii++;
+			uidsList[uid_index] = v.UID;
+			uid_index++;
 		}
 		
 		using(ES2Writer writer = ES2Writer.Create("vehicles.txt")) {
@@ -1470,11 +1470,11 @@ public class LevelController : MonoBehaviour {
 	public void SaveImplements() {
 		//Save Implements
 
-		int iii = 0;
+		int uid_index = 0;
 		string[] uidsList = new string[Implements.Count];
 		foreach(ImplementController i in Implements) {
-			uidsList[iii] = i.UID;
-			iii++;
+			uidsList[uid_index] = i.UID;
+			uid_index++;
 		}
 
 		using(ES2Writer writer = ES2Writer.Create("implements.txt")) {
