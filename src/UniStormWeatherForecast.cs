@@ -33,8 +33,8 @@ public class UniStormWeatherForecast : MonoBehaviour
 	
 	void Awake () 
 	{
-		uniStormObject = (GameObject)GameObject.FindGameObjectWithTag("UniStorm");
-		uniStormSystem = (UniStormMobileWeatherSystem_C)uniStormObject.GetComponent<UniStormMobileWeatherSystem_C>();
+		uniStormObject = GameObject.FindGameObjectWithTag("UniStorm");
+		uniStormSystem = uniStormObject.GetComponent<UniStormMobileWeatherSystem_C>();
 		uniStormSystem.UWF = this;
 	}
 
