@@ -47,7 +47,7 @@ public class Chainsaw : MonoBehaviour {
 		away = new Vector3(away.x, 0, away.z).normalized;
 		int log_type = Random.Range(0, 3);
 		GameObject prefab = log_type == 0 ? LC.SmallLogPrefab : (log_type == 1 ? LC.MediumLogPrefab : LC.LargeLogPrefab);
-		GameObject log = (GameObject)Instantiate(prefab, tree.position + away * 2f + Vector3.up * 0.5f, Quaternion.LookRotation(away));
+		GameObject log = Instantiate(prefab, tree.position + away * 2f + Vector3.up * 0.5f, Quaternion.LookRotation(away));
 		tree.gameObject.SetActive(false);
 		LC.near_tree = false;
 		LC.MC.StartCoroutine(LC.MC.MPSpawnLog(log, log_type, woods_num, tree_index));
