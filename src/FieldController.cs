@@ -183,23 +183,23 @@ public class FieldController : MonoBehaviour
 		
 		mat = gameObject.GetComponent<MeshRenderer>().material;
 		
-		StartCR ();
+		LoadFieldMasks ();
 		
 	}
 
 
-	void StartCR()
+	void LoadFieldMasks()
 	{
-		TextAsset savedGrowthData = Resources.Load(mask_name + "_height") as TextAsset;
+		TextAsset savedHeightData = Resources.Load(mask_name + "_height") as TextAsset;
 		TextAsset savedFieldType = Resources.Load(mask_name + "_type") as TextAsset;
 		
-		ushort[,] loaded_growth = new ushort[256, 256];
+		ushort[,] loaded_height = new ushort[256, 256];
 		byte[,] loaded_fieldtype = new byte[256, 256];
 		System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
-		System.IO.MemoryStream memStream = new System.IO.MemoryStream(savedGrowthData.bytes);
+		System.IO.MemoryStream memStream = new System.IO.MemoryStream(savedHeightData.bytes);
 		memStream.Position = 0;
-		loaded_growth = (ushort[,])binaryFormatter.Deserialize (memStream);
+		loaded_height = (ushort[,])binaryFormatter.Deserialize (memStream);
 		
 		binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 		memStream = new System.IO.MemoryStream(savedFieldType.bytes);
@@ -209,7 +209,7 @@ public class FieldController : MonoBehaviour
 		{
 			for (int z = 0; z < 256; z++)
 			{	
-				growth_data[x,z,7] = loaded_growth[x,z];
+				growth_data[x,z,7] = loaded_height[x,z];
 				growth_data[x,z,3] = 40;
 
 				growth_data[x,z,6] = loaded_fieldtype[x,z];
@@ -239,10 +239,10 @@ public class FieldController : MonoBehaviour
 		
 		binaryFormatter = null;
 		memStream = null;
-		loaded_growth = null;
+		loaded_height = null;
 		loaded_fieldtype = null;
 		
-		Resources.UnloadAsset(savedGrowthData);
+		Resources.UnloadAsset(savedHeightData);
 		Resources.UnloadAsset(savedFieldType);
 
 		start_finished = true;
