@@ -248,19 +248,19 @@ public class FieldController : MonoBehaviour
 		start_finished = true;
 	}
 	
-	public void InitializeField(ushort[,] loaded_growth, int i)
+	public void InitializeField(ushort[,] loaded_growth, int layer)
 	{
 		for (int x = 0; x < 256; x++)
 		{
 			for (int z = 0; z < 256; z++)
 			{
-				if (i == 300)
+				if (layer == 300)
 				{
-					growth_data[x,z,i] = (ushort)Mathf.Clamp((int)loaded_growth[x,z],40,240);
+					growth_data[x,z,layer] = (ushort)Mathf.Clamp((int)loaded_growth[x,z],40,240);
 				}
 				else
 				{
-					growth_data[x,z,i] = loaded_growth[x,z];
+					growth_data[x,z,layer] = loaded_growth[x,z];
 				}
 			}
 		}
