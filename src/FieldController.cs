@@ -1204,8 +1204,8 @@ public class FieldController : MonoBehaviour
 			return false;
 		}
 		
-		float A = (float)(wheel.transform.position.x - System.Math.Truncate(wheel.transform.position.x));
-		float B = (float)(wheel.transform.position.z - System.Math.Truncate(wheel.transform.position.z));
+		float frac_x = (float)(wheel.transform.position.x - System.Math.Truncate(wheel.transform.position.x));
+		float frac_z = (float)(wheel.transform.position.z - System.Math.Truncate(wheel.transform.position.z));
 		
 		int x = Mathf.RoundToInt(wheel.transform.position.x - map_offset.x);
 		int z = Mathf.RoundToInt(wheel.transform.position.z - map_offset.y);
@@ -1215,7 +1215,7 @@ public class FieldController : MonoBehaviour
 		if (x >= 0 && x <= 255.4f && z >= 0 && z <= 255.4f)
 		{
 			// Skip harvesting if wheel is hitting a mound
-			if (A > 0.25f && A < 0.75f || B > 0.25f && B < 0.75f)
+			if (frac_x > 0.25f && frac_x < 0.75f || frac_z > 0.25f && frac_z < 0.75f)
 			{
 			}
 			else if (foliage_type[x,z] == CropType.corn && growth_data[x,z,1] == 4)
