@@ -256,7 +256,7 @@ public class FieldController : MonoBehaviour
 			{
 				if (layer == 300)
 				{
-					growth_data[x,z,layer] = (ushort)Mathf.Clamp((int)loaded_growth[x,z],40,240);
+					growth_data[x,z,layer] = (ushort)Mathf.Clamp(loaded_growth[x,z],40,240);
 				}
 				else
 				{
@@ -911,7 +911,7 @@ public class FieldController : MonoBehaviour
 		
 		if (x >= 0 && x <= 255.4f && z >= 0 && z <= 255.4f && growth_data[x,z,3] >= 15 && growth_data[x,z,3] <= 40)
 		{
-			return 1f - ((float)(growth_data[x,z,3] - 15) / 25f);
+			return 1f - ((growth_data[x,z,3] - 15) / 25f);
 		}
 		else
 		{
@@ -929,8 +929,8 @@ public class FieldController : MonoBehaviour
 		
 		if (x >= 0 && x <= 255 && z >= 0 && z <= 255)
 		{
-			snow_height_multiplier = ((float)growth_data[x,z,7] / 100f);
-			snow_height_multiplier += ((float)(growth_data[x,z,3] - 40f) / 200f) * 4f;
+			snow_height_multiplier = (growth_data[x,z,7] / 100f);
+			snow_height_multiplier += ((growth_data[x,z,3] - 40f) / 200f) * 4f;
 		}
 			
 		return snow_height_multiplier;
@@ -957,8 +957,8 @@ public class FieldController : MonoBehaviour
 		
 		harvest_debug.x = angle;
 		
-		float CX = (float)(implement_trigger.bounds.center.x / 1f) - map_offset.x;
-		float CY = (float)(implement_trigger.bounds.center.z / 1f) - map_offset.y;
+		float CX = implement_trigger.bounds.center.x - map_offset.x;
+		float CY = implement_trigger.bounds.center.z - map_offset.y;
 
 
 		for (float x = RoundQuarter(CX - implement_trigger.bounds.extents.x); x < RoundQuarter(CX + implement_trigger.bounds.extents.x); x+= 0.25f)
@@ -1463,7 +1463,7 @@ public class FieldController : MonoBehaviour
 						mark_mp_sync_arr[x2,y2] = true;
 					}
 					
-					return new Vector3((5f + Mathf.CeilToInt((float)fert * 0.5f)) * (growth_data[x,y,8] / 100f),100);
+					return new Vector3((5f + Mathf.CeilToInt(fert * 0.5f)) * (growth_data[x,y,8] / 100f),100);
 				}
 			}
 			else if (foliage_type[x,y] == CropType.soybeans)
@@ -1486,7 +1486,7 @@ public class FieldController : MonoBehaviour
 						mark_mp_sync_arr[x2,y2] = true;
 					}
 					
-					return new Vector3((5f + Mathf.CeilToInt((float)fert * 0.5f)) * (growth_data[x,y,8] / 100f),200);
+					return new Vector3((5f + Mathf.CeilToInt(fert * 0.5f)) * (growth_data[x,y,8] / 100f),200);
 				}
 			}
 			else if (foliage_type[x,y] == CropType.barley)
@@ -1520,7 +1520,7 @@ public class FieldController : MonoBehaviour
 						mark_mp_sync_arr[x2,y2] = true;
 					}
 					
-					return new Vector3((5f + Mathf.CeilToInt((float)fert * 0.5f)) * (growth_data[x,y,8] / 100f),300);
+					return new Vector3((5f + Mathf.CeilToInt(fert * 0.5f)) * (growth_data[x,y,8] / 100f),300);
 				}
 			}
 		}
@@ -1550,7 +1550,7 @@ public class FieldController : MonoBehaviour
 		if (growth_data[x,y,1] >= 1 && foliage_type[x,y] == CropType.hay && growth_data[x,y,2] > 400)
 		{
 			foliage_type[x,y] = CropType.hay_mound;
-			growth_data[x,y,4] = (ushort)(10f * ((float)growth_data[x,y,2] / 1000f)); // Give extra fert to mound
+			growth_data[x,y,4] = (ushort)(10f * (growth_data[x,y,2] / 1000f)); // Give extra fert to mound
 
 			// Sync to MP
 			mark_mp_sync = true;
@@ -1596,7 +1596,7 @@ public class FieldController : MonoBehaviour
 		{
 			foliage_type[x,y] = CropType.hay;
 			foliage_type[x2,y2] = CropType.hay_mound;
-			growth_data[x2,y2,4] += (ushort)(10f * ((float)growth_data[x,y,2] / 1000f)); // Give extra fert to mound
+			growth_data[x2,y2,4] += (ushort)(10f * (growth_data[x,y,2] / 1000f)); // Give extra fert to mound
 
 			growth_data[x,y,4] = 0;
 			growth_data[x,y,0] = 2000;
@@ -1881,7 +1881,7 @@ public class FieldController : MonoBehaviour
 				}
 				else
 				{
-					growth_data[x2,y2,3] = (ushort)Mathf.Clamp((int)(growth_data[x2,y2,3] + temp_snow), 40, 240);
+					growth_data[x2,y2,3] = (ushort)Mathf.Clamp(growth_data[x2,y2,3] + temp_snow, 40, 240);
 				}
 				
 				growth_data[x,y,3] = 40;
@@ -2000,13 +2000,13 @@ public class FieldController : MonoBehaviour
 			{
 				for (int z = 0; z < 256; z++)
 				{
-					LC.ngd[x,z] = (ushort)(System.Math.Round((double)growth_data[x,z,0] / 1000.0) * 1000);
+					LC.ngd[x,z] = (ushort)(System.Math.Round(growth_data[x,z,0] / 1000.0) * 1000);
 					if (no_field == false)
-						LC.nfd[x,z] = (ushort)(System.Math.Round((double)growth_data[x,z,4] / 2.0) * 2);
+						LC.nfd[x,z] = (ushort)(System.Math.Round(growth_data[x,z,4] / 2.0) * 2);
 					if (no_field == false)
-						LC.nyd[x,z] = (ushort)(System.Math.Round((double)growth_data[x,z,8] / 5.0) * 5);
+						LC.nyd[x,z] = (ushort)(System.Math.Round(growth_data[x,z,8] / 5.0) * 5);
 					if (snow_months == true)
-						LC.nmd[x,z] = (ushort)(System.Math.Round((double)growth_data[x,z,3] / 2.0) * 2);
+						LC.nmd[x,z] = (ushort)(System.Math.Round(growth_data[x,z,3] / 2.0) * 2);
 					if (no_field == false)
 						LC.nft[x,z] = (byte)foliage_type[x,z];
 					
