@@ -308,7 +308,7 @@ public class FieldController : MonoBehaviour
 		
 		if (MR.enabled && (update_timer > 10 || (cameraPos.x >= map_offset.x && cameraPos.x < 256 + map_offset.x && cameraPos.z >= map_offset.y && cameraPos.z < 256 + map_offset.y)))
 		{
-			update = true && no_field == false;
+			update = no_field == false;
 			
 		}
 		else if (thread_done == true)
