@@ -480,7 +480,7 @@ public class FieldController : MonoBehaviour
 					}
 					
 					
-					byte rotation_value = (byte)Mathf.Abs((0.017453292f * growth_data[i,j,5]) * 81);
+					byte rotation_value = (byte)Mathf.Abs((Mathf.Deg2Rad * growth_data[i,j,5]) * 81);
 					
 					if (foliage_type[i,j] == CropType.none)
 					{

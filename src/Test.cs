@@ -74,8 +74,8 @@ public class Test : MonoBehaviour {
 		{
 			for(int i= 0; i < 256; i++)
 			{
-				color.r = (byte)((Mathf.Sin((float)Math.PI)+1)*255*0.5f);
-				color.g = (byte)((Mathf.Cos((float)Math.PI)+1)*255*0.5f);
+				color.r = (byte)((Mathf.Sin(Mathf.PI)+1)*255*0.5f);
+				color.g = (byte)((Mathf.Cos(Mathf.PI)+1)*255*0.5f);
 				colors[i,j] = color;
 				colors2[i,j] = Color.black;
 			}
@@ -141,7 +141,7 @@ public class Test : MonoBehaviour {
 		foreach (Collider c in triggers)
 		{
 		
-			float _a = 0.0174532925f * Mathf.Round(c.transform.rotation.eulerAngles.y / 15)*15;
+			float _a = Mathf.Deg2Rad * Mathf.Round(c.transform.rotation.eulerAngles.y / 15)*15;
 			
 			float _x = c.bounds.center.x * 1.0f - map_offset.x;
 			float _z = c.bounds.center.z * 1.0f - map_offset.y;

@@ -104,8 +104,8 @@ public class Test1 : MonoBehaviour {
 					if (x < 256 && z < 256 && x >= 0 && z >= 0)
 					{
 						// Update colors
-						rotation[x,z,0] = (byte)(255*(Mathf.Sin(0.0174532925f*Mathf.Round(trans.rotation.eulerAngles.y))+1)*0.5f);
-						rotation[x,z,1] = (byte)(255*(Mathf.Cos(0.0174532925f*Mathf.Round(trans.rotation.eulerAngles.y))+1)*0.5f);
+						rotation[x,z,0] = (byte)(255*(Mathf.Sin(Mathf.Deg2Rad*Mathf.Round(trans.rotation.eulerAngles.y))+1)*0.5f);
+						rotation[x,z,1] = (byte)(255*(Mathf.Cos(Mathf.Deg2Rad*Mathf.Round(trans.rotation.eulerAngles.y))+1)*0.5f);
 						
 						rotation[x,z,2] = 0;
 					}

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 
@@ -18,8 +17,8 @@ public class TextureCreator : MonoBehaviour {
 		{
 			for(int j= 0;j< 512;j++)
 			{
-				rot_color.r = (Mathf.Sin(((float)Math.PI/180)*rotation_value)+1)*0.5f;
-				rot_color.g = (Mathf.Cos(((float)Math.PI/180)*rotation_value)+1)*0.5f;
+				rot_color.r = (Mathf.Sin(Mathf.Deg2Rad*rotation_value)+1)*0.5f;
+				rot_color.g = (Mathf.Cos(Mathf.Deg2Rad*rotation_value)+1)*0.5f;
 				rot_color.b = 1;
 				
 				
