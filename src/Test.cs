@@ -141,7 +141,7 @@ public class Test : MonoBehaviour {
 		foreach (Collider c in triggers)
 		{
 		
-			float _a = Mathf.Deg2Rad * Mathf.Round(c.transform.rotation.eulerAngles.y / 15)*15;
+			float trigger_angle = Mathf.Deg2Rad * Mathf.Round(c.transform.rotation.eulerAngles.y / 15)*15;
 			
 			float _x = c.bounds.center.x * 1.0f - map_offset.x;
 			float _z = c.bounds.center.z * 1.0f - map_offset.y;
@@ -152,8 +152,8 @@ public class Test : MonoBehaviour {
 				{
 					if (x < 256 && z < 256 && x >= 0 && z >= 0)
 					{
-						rotation[Mathf.RoundToInt(x*4), Mathf.RoundToInt(z*4), 0] = (byte)(255f*(Mathf.Sin(_a)+1f)*0.5f);
-						rotation[Mathf.RoundToInt(x*4), Mathf.RoundToInt(z*4), 1] = (byte)(255f*(Mathf.Cos(_a)+1f)*0.5f);
+						rotation[Mathf.RoundToInt(x*4), Mathf.RoundToInt(z*4), 0] = (byte)(255f*(Mathf.Sin(trigger_angle)+1f)*0.5f);
+						rotation[Mathf.RoundToInt(x*4), Mathf.RoundToInt(z*4), 1] = (byte)(255f*(Mathf.Cos(trigger_angle)+1f)*0.5f);
 						
 						rotation[Mathf.RoundToInt(x*4), Mathf.RoundToInt(z*4), 2] = 255;
 					}
