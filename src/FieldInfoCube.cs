@@ -57,7 +57,7 @@ public class FieldInfoCube : MonoBehaviour {
 			ground_type = FC.growth_data[x,y,6];
 			height = FC.growth_data[x,y,7];
 			
-			snow_height = (((float)FC.growth_data[x,y,3]-40)/200f*4 - 0.1f);
+			snow_height = ((FC.growth_data[x,y,3]-40)/200f*4 - 0.1f);
 		}
 		
 		if (change) {

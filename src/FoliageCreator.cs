@@ -451,7 +451,7 @@ public class FoliageCreator : MonoBehaviour
                         x_distance = (x_distance + (x_distance >> 31)) ^ (x_distance >> 31);
                         y_distance = (int)((tile_offset.y + y) - camera_pos.y);
                         y_distance = (y_distance + (y_distance >> 31)) ^ (y_distance >> 31);
-                        distance = (float)(x_distance * x_distance + y_distance * y_distance);
+                        distance = x_distance * x_distance + y_distance * y_distance;
                     }
                     else 
                     {
