@@ -21,14 +21,14 @@ public class AIWorker : MonoBehaviour {
 	public Transform SetupWaypoints(FieldController FC, float working_width)
 	{
         Vector3 heading = transform.forward;
-        float forward = Vector3.Dot(Vector3.right, heading);
-        float backward = Vector3.Dot(Vector3.forward, heading);
+        float heading_x = Vector3.Dot(Vector3.right, heading);
+        float heading_z = Vector3.Dot(Vector3.forward, heading);
         bool left_right = false;
 
         Transform result_bottom;
         Transform result_top;
 
-        if (Mathf.Abs(backward) > Mathf.Abs(forward))
+        if (Mathf.Abs(heading_z) > Mathf.Abs(heading_x))
         {
             result_bottom = FC.WaypointBottom;
             result_top = FC.WaypointTop;
@@ -210,7 +210,7 @@ public class AIWorker : MonoBehaviour {
                 //Let's try making some middle waypoints
                 if (!limiterReached)
                 {
-                    if ((count % 2 == 0 && backward < 0) || (count%2 == 1 && backward > 0))
+                    if ((count % 2 == 0 && heading_z < 0) || (count%2 == 1 && heading_z > 0))
                     {
                         GameObject middle = new GameObject();
 
@@ -244,7 +244,7 @@ public class AIWorker : MonoBehaviour {
             }
 
             //First let's add the next points in conveyor belt to the old ones. We don't care which one we start from, let's just make a big enough loop
-            if (backward > 0)
+            if (heading_z > 0)
             {
                 for (int i = 0; i < gens_top.Count; i++)
                 {
@@ -308,7 +308,7 @@ public class AIWorker : MonoBehaviour {
             //Let's find the closest match from either set of arrays
             j = 1000.0f;
             iterate = 0;
-            if (backward > 0)
+            if (heading_z > 0)
             {
                 for (int i = 0; i < gens_top.Count; i++)
                 {
@@ -506,7 +506,7 @@ public class AIWorker : MonoBehaviour {
 				//Let's try making some middle waypoints
 				if (!limiterReached)
 				{
-					if ((count % 2 == 0 && forward < 0) || (count%2 == 1 && forward > 0))
+					if ((count % 2 == 0 && heading_x < 0) || (count%2 == 1 && heading_x > 0))
 					{
 						GameObject middle = new GameObject();
 
@@ -540,7 +540,7 @@ public class AIWorker : MonoBehaviour {
 			}
 
 			//First let's add the next points in conveyor belt to the old ones. We don't care which one we start from, let's just make a big enough loop
-			if (forward > 0)
+			if (heading_x > 0)
 			{
 				for (int i = 0; i < gens_top.Count; i++)
 				{
@@ -604,7 +604,7 @@ public class AIWorker : MonoBehaviour {
 	        //Let's find the closest match from either set of arrays
 	        j = 1000.0f;
 			iterate = 0;
-			if (forward > 0)
+			if (heading_x > 0)
 			{
 				for (int i = 0; i < gens_top.Count; i++)
 				{
