@@ -40,8 +40,8 @@ public class AIWorker : MonoBehaviour {
             result_top = FC.WaypointRight;
         }
 			
-		float j = 1000.0f; //Closest X value to transform position
-        int iterate = 0; // The iteration now the closest X value
+		float closest_distance = 1000.0f; //Distance to the closest waypoint found so far
+        int closest_index = 0; // Index of that waypoint
 
         if (left_right)
         {
@@ -63,16 +63,16 @@ public class AIWorker : MonoBehaviour {
                 {
                     GameObject GB = new GameObject();
 
-                    j = 1000.0f;
-                    iterate = 0;
+                    closest_distance = 1000.0f;
+                    closest_index = 0;
                     for (int i = 0; i < result_bottom.childCount; i++)
                     {
                         float match_distance = Mathf.Abs(transform.position.x - result_bottom.GetChild(i).position.x);
 
-                        if (match_distance < j)
+                        if (match_distance < closest_distance)
                         {
-                            j = match_distance;
-                            iterate = i;
+                            closest_distance = match_distance;
+                            closest_index = i;
                         }
                     }
 
@@ -82,7 +82,7 @@ public class AIWorker : MonoBehaviour {
                     }
                     else
                     {
-                        GB.transform.position = new Vector3(transform.position.x, result_bottom.GetChild(iterate).position.y, result_bottom.GetChild(iterate).position.z);
+                        GB.transform.position = new Vector3(transform.position.x, result_bottom.GetChild(closest_index).position.y, result_bottom.GetChild(closest_index).position.z);
                     }
                     GB.transform.SetParent(result_bottom.parent);
 
@@ -137,16 +137,16 @@ public class AIWorker : MonoBehaviour {
                 {
                     GameObject GT = new GameObject();
 
-                    j = 1000.0f;
-                    iterate = 0;
+                    closest_distance = 1000.0f;
+                    closest_index = 0;
                     for (int i = 0; i < result_top.childCount; i++)
                     {
                         float match_distance = Mathf.Abs(transform.position.x - result_top.GetChild(i).position.x);
 
-                        if (match_distance < j)
+                        if (match_distance < closest_distance)
                         {
-                            j = match_distance;
-                            iterate = i;
+                            closest_distance = match_distance;
+                            closest_index = i;
                         }
                     }
 
@@ -156,7 +156,7 @@ public class AIWorker : MonoBehaviour {
                     }
                     else
                     {
-                        GT.transform.position = new Vector3(transform.position.x, result_top.GetChild(iterate).position.y, result_top.GetChild(iterate).position.z);
+                        GT.transform.position = new Vector3(transform.position.x, result_top.GetChild(closest_index).position.y, result_top.GetChild(closest_index).position.z);
                     }
                     GT.transform.SetParent(result_top.parent);
 
@@ -306,22 +306,22 @@ public class AIWorker : MonoBehaviour {
             }
 
             //Let's find the closest match from either set of arrays
-            j = 1000.0f;
-            iterate = 0;
+            closest_distance = 1000.0f;
+            closest_index = 0;
             if (heading_z > 0)
             {
                 for (int i = 0; i < gens_top.Count; i++)
                 {
                     float match_distance = Mathf.Abs(transform.position.x - gens_top[i].position.x);
 
-                    if (match_distance < j)
+                    if (match_distance < closest_distance)
                     {
-                        j = match_distance;
-                        iterate = i;
+                        closest_distance = match_distance;
+                        closest_index = i;
                     }
                 }
 
-                return gens_top[iterate];
+                return gens_top[closest_index];
             }
             else
             {
@@ -329,14 +329,14 @@ public class AIWorker : MonoBehaviour {
                 {
                     float match_distance = Mathf.Abs(transform.position.x - gens_bottom[i].position.x);
 
-                    if (match_distance < j)
+                    if (match_distance < closest_distance)
                     {
-                        j = match_distance;
-                        iterate = i;
+                        closest_distance = match_distance;
+                        closest_index = i;
                     }
                 }
 
-                return gens_bottom[iterate];
+                return gens_bottom[closest_index];
             }
         }
         else
@@ -359,16 +359,16 @@ public class AIWorker : MonoBehaviour {
 				{
 					GameObject GB = new GameObject();
 
-					j = 1000.0f;
-					iterate = 0;
+					closest_distance = 1000.0f;
+					closest_index = 0;
 					for (int i = 0; i < result_bottom.childCount; i++)
 					{
 						float match_distance = Mathf.Abs(transform.position.z - result_bottom.GetChild(i).position.z);
 
-						if (match_distance < j)
+						if (match_distance < closest_distance)
 						{
-							j = match_distance;
-							iterate = i;
+							closest_distance = match_distance;
+							closest_index = i;
 						}
 					}
 
@@ -378,7 +378,7 @@ public class AIWorker : MonoBehaviour {
 					}
 					else
 					{
-						GB.transform.position = new Vector3(result_bottom.GetChild(iterate).position.x, result_bottom.GetChild(iterate).position.y, transform.position.z);
+						GB.transform.position = new Vector3(result_bottom.GetChild(closest_index).position.x, result_bottom.GetChild(closest_index).position.y, transform.position.z);
 					}
 					GB.transform.SetParent(result_bottom.parent);
 
@@ -433,16 +433,16 @@ public class AIWorker : MonoBehaviour {
 				{
 					GameObject GT = new GameObject();
 
-					j = 1000.0f;
-					iterate = 0;
+					closest_distance = 1000.0f;
+					closest_index = 0;
 					for (int i = 0; i < result_top.childCount; i++)
 					{
 						float match_distance = Mathf.Abs(transform.position.z - result_top.GetChild(i).position.z);
 
-						if (match_distance < j)
+						if (match_distance < closest_distance)
 						{
-							j = match_distance;
-							iterate = i;
+							closest_distance = match_distance;
+							closest_index = i;
 						}
 					}
 
@@ -452,7 +452,7 @@ public class AIWorker : MonoBehaviour {
 					}
 					else
 					{
-						GT.transform.position = new Vector3(result_top.GetChild(iterate).position.x, result_top.GetChild(iterate).position.y, transform.position.z);
+						GT.transform.position = new Vector3(result_top.GetChild(closest_index).position.x, result_top.GetChild(closest_index).position.y, transform.position.z);
 					}
 					GT.transform.SetParent(result_top.parent);
 
@@ -602,22 +602,22 @@ public class AIWorker : MonoBehaviour {
 			}
 
 	        //Let's find the closest match from either set of arrays
-	        j = 1000.0f;
-			iterate = 0;
+	        closest_distance = 1000.0f;
+			closest_index = 0;
 			if (heading_x > 0)
 			{
 				for (int i = 0; i < gens_top.Count; i++)
 				{
 					float match_distance = Mathf.Abs(transform.position.z - gens_top[i].position.z);
 	
-					if (match_distance < j)
+					if (match_distance < closest_distance)
 					{
-						j = match_distance;
-						iterate = i;
+						closest_distance = match_distance;
+						closest_index = i;
 					}
 				}
 
-				return gens_top[iterate];
+				return gens_top[closest_index];
 			}
 			else
 			{
@@ -625,14 +625,14 @@ public class AIWorker : MonoBehaviour {
 				{
 					float match_distance = Mathf.Abs(transform.position.z - gens_bottom[i].position.z);
 	
-					if (match_distance < j)
+					if (match_distance < closest_distance)
 					{
-						j = match_distance;
-						iterate = i;
+						closest_distance = match_distance;
+						closest_index = i;
 					}
 				}
 
-				return gens_bottom[iterate];
+				return gens_bottom[closest_index];
 			}
         }
     }
