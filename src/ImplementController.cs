@@ -544,7 +544,6 @@ public class ImplementController : MonoBehaviour {
 
 	[PunRPC]
 	void SyncReceiveGrain( int amount, float moisture ) {
-		Debug.Log("ADFDS");
 		storage += amount;
 		moisture_level = moisture;
 	}
