@@ -249,8 +249,8 @@ public class ImplementController : MonoBehaviour {
 
 		//Only update these when attached.
 		if(is_connected){
-			int c = Mathf.FloorToInt(transform.position.x / 1024f * 4) * 4 + Mathf.FloorToInt(transform.position.z / 1024f * 4);
-			FC = LC.FieldControllers[ c ];
+			int field_index = Mathf.FloorToInt(transform.position.x / 1024f * 4) * 4 + Mathf.FloorToInt(transform.position.z / 1024f * 4);
+			FC = LC.FieldControllers[ field_index ];
 
 			//Destroy nearby wheel crops
 			if(!no_crop_destruction && FC != null && VP != null && VP.wheels.Length > 0){
@@ -277,7 +277,7 @@ public class ImplementController : MonoBehaviour {
 				}
 			}
 
-			rb.mass = starting_mass + (((float)storage / ((float)max_storage+0.0001f)) * mass_storage_increase);
+			rb.mass = starting_mass + ((storage / (max_storage+0.0001f)) * mass_storage_increase);
 
 			//Lights
 			if(body_mat != null){
@@ -345,7 +345,7 @@ public class ImplementController : MonoBehaviour {
 		if(is_connected && is_active){
 			age += Time.deltaTime * 32f;
 			
-			rb.mass = starting_mass + (((float)storage / ((float)max_storage+0.0001f)) * mass_storage_increase);
+			rb.mass = starting_mass + ((storage / (max_storage+0.0001f)) * mass_storage_increase);
 			rb.drag = drag_active_increase;
 
 			if(audio != null){
@@ -381,8 +381,8 @@ public class ImplementController : MonoBehaviour {
 				grain_texture.gameObject.SetActive(true);
 			}
 			
-			grain_texture.localScale = Vector3.Lerp(grain_min_scale, grain_max_scale, (float)storage / (float)max_storage);
-			grain_texture.localPosition = Vector3.Lerp(grain_min_pos, grain_max_pos, (float)storage / (float)max_storage);
+			grain_texture.localScale = Vector3.Lerp(grain_min_scale, grain_max_scale, (float)storage / max_storage);
+			grain_texture.localPosition = Vector3.Lerp(grain_min_pos, grain_max_pos, (float)storage / max_storage);
 		}
 		
 		//Wheels
