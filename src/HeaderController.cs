@@ -39,7 +39,7 @@ public class HeaderController : ImplementController
 		is_hireable = false;
 		if (is_connected && connected_vehicle != null)
 		{
-			if (FC != null && FC.is_purchased && FC.WaypointTop != null && FC.WaypointLeft != null && base.transform.position.x > FC.WaypointBottom.GetChild(0).position.x - 20f && base.transform.position.x < FC.WaypointBottom.GetChild(FC.WaypointBottom.childCount - 1).position.x + 20f && base.transform.position.z > FC.WaypointLeft.GetChild(0).position.z - 20f && base.transform.position.z < FC.WaypointLeft.GetChild(FC.WaypointLeft.childCount - 1).position.z + 20f)
+			if (FC != null && FC.is_purchased && FC.WaypointTop != null && FC.WaypointLeft != null && transform.position.x > FC.WaypointBottom.GetChild(0).position.x - 20f && transform.position.x < FC.WaypointBottom.GetChild(FC.WaypointBottom.childCount - 1).position.x + 20f && transform.position.z > FC.WaypointLeft.GetChild(0).position.z - 20f && transform.position.z < FC.WaypointLeft.GetChild(FC.WaypointLeft.childCount - 1).position.z + 20f)
 			{
 				is_hireable = true;
 			}
@@ -66,10 +66,9 @@ public class HeaderController : ImplementController
 				if (tine_wheel != null)
 				{
 					tine_wheel.Rotate(Vector3.right, 180f * Time.deltaTime, Space.Self);
-					Transform[] array = tines;
-					foreach (Transform transform in array)
+					foreach (Transform tine in tines)
 					{
-						transform.Rotate(Vector3.right, -180f * Time.deltaTime, Space.Self);
+						tine.Rotate(Vector3.right, -180f * Time.deltaTime, Space.Self);
 					}
 				}
 			}
@@ -100,23 +99,22 @@ public class HeaderController : ImplementController
 		{
 			return;
 		}
-		Vector2 zero = Vector2.zero;
-		int num = 0;
-		Collider[] array = triggers;
-		foreach (Collider trigger in array)
+		Vector2 harvest = Vector2.zero;
+		int harvested = 0;
+		foreach (Collider trigger in triggers)
 		{
 			if (is_corn_header)
 			{
 				if (connected_vehicle.crop_type == FieldController.CropType.none || connected_vehicle.crop_type == FieldController.CropType.corn)
 				{
-					zero = FC.FieldAction(FieldController.ActionType.harvest_corn, FieldController.CropType.corn, trigger, connected_vehicle.straw_output.transform.position);
-					if (!(zero.x >= 1f))
+					harvest = FC.FieldAction(FieldController.ActionType.harvest_corn, FieldController.CropType.corn, trigger, connected_vehicle.straw_output.transform.position);
+					if (!(harvest.x >= 1f))
 					{
 						continue;
 					}
 					connected_vehicle.crop_type = FieldController.CropType.corn;
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
-					num += (int)zero.x;
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
+					harvested += (int)harvest.x;
 					continue;
 				}
 			}
@@ -126,45 +124,45 @@ public class HeaderController : ImplementController
 			}
 			if (connected_vehicle.crop_type == FieldController.CropType.none)
 			{
-				zero = FC.FieldAction(FieldController.ActionType.harvest_wsb, FieldController.CropType.none, trigger, connected_vehicle.straw_output.transform.position);
-				if (zero.x < 1f)
+				harvest = FC.FieldAction(FieldController.ActionType.harvest_wsb, FieldController.CropType.none, trigger, connected_vehicle.straw_output.transform.position);
+				if (harvest.x < 1f)
 				{
 					continue;
 				}
-				if (zero.y >= 90f && zero.y <= 180f)
+				if (harvest.y >= 90f && harvest.y <= 180f)
 				{
 					connected_vehicle.crop_type = FieldController.CropType.wheat;
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
 				}
-				else if (zero.y >= 190f && zero.y <= 280f)
+				else if (harvest.y >= 190f && harvest.y <= 280f)
 				{
 					connected_vehicle.crop_type = FieldController.CropType.soybeans;
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
 				}
-				else if (zero.y >= 290f)
+				else if (harvest.y >= 290f)
 				{
 					connected_vehicle.crop_type = FieldController.CropType.barley;
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
 				}
-				num += (int)zero.x;
+				harvested += (int)harvest.x;
 			}
 			else if (connected_vehicle.crop_type == FieldController.CropType.wheat)
 			{
-				zero = FC.FieldAction(FieldController.ActionType.harvest_wheat, FieldController.CropType.wheat, trigger, connected_vehicle.straw_output.transform.position);
-				if (!(zero.x < 1f))
+				harvest = FC.FieldAction(FieldController.ActionType.harvest_wheat, FieldController.CropType.wheat, trigger, connected_vehicle.straw_output.transform.position);
+				if (!(harvest.x < 1f))
 				{
-					harvest_debug = zero;
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
-					num += (int)zero.x;
+					harvest_debug = harvest;
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
+					harvested += (int)harvest.x;
 				}
 			}
 			else if (connected_vehicle.crop_type == FieldController.CropType.soybeans)
 			{
-				zero = FC.FieldAction(FieldController.ActionType.harvest_soybeans, FieldController.CropType.soybeans, trigger, connected_vehicle.straw_output.transform.position);
-				if (!(zero.x < 1f))
+				harvest = FC.FieldAction(FieldController.ActionType.harvest_soybeans, FieldController.CropType.soybeans, trigger, connected_vehicle.straw_output.transform.position);
+				if (!(harvest.x < 1f))
 				{
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
-					num += (int)zero.x;
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
+					harvested += (int)harvest.x;
 				}
 			}
 			else
@@ -173,17 +171,17 @@ public class HeaderController : ImplementController
 				{
 					continue;
 				}
-				zero = FC.FieldAction(FieldController.ActionType.harvest_barley, FieldController.CropType.barley, trigger, connected_vehicle.straw_output.transform.position);
-				if (!(zero.x < 1f))
+				harvest = FC.FieldAction(FieldController.ActionType.harvest_barley, FieldController.CropType.barley, trigger, connected_vehicle.straw_output.transform.position);
+				if (!(harvest.x < 1f))
 				{
-					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * (float)connected_vehicle.storage + LC.globalCropMoisture * zero.x) / ((float)connected_vehicle.storage + zero.x);
-					num += (int)zero.x;
+					connected_vehicle.moisture_level = (connected_vehicle.moisture_level * connected_vehicle.storage + LC.globalCropMoisture * harvest.x) / (connected_vehicle.storage + harvest.x);
+					harvested += (int)harvest.x;
 				}
 			}
 		}
-		if (num > 0)
+		if (harvested > 0)
 		{
-			connected_vehicle.storage += num;
+			connected_vehicle.storage += harvested;
 			dirt_level += 0.0033f * Time.deltaTime;
 			connected_vehicle.dirt_level += 0.0033f * Time.deltaTime;
 			connected_vehicle.particle_timer = 1f;
