@@ -141,20 +141,20 @@ public class HayEquipmentController : ImplementController {
 
             if (hay_equipment_type == HayEquipmentType.spear && spear_bale_bounds!=null) {
                 if (attached_objects.Count == 0) {
-                    Vector2 o = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
-                    Vector2 d = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
-                    Vector2 s = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
-                    Vector2 w = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
-                    Vector2 ad = d - o;
-                    Vector2 ah = s - d;
-                    Vector2 oC = Vector2.zero;
-                    Vector2 oF = Vector2.zero;
-                    Vector2 oH;
+                    Vector2 _c0 = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
+                    Vector2 _c1 = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
+                    Vector2 _c2 = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
+                    Vector2 _c3 = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
+                    Vector2 _c10 = _c1 - _c0;
+                    Vector2 _c21 = _c2 - _c1;
+                    Vector2 _loc0 = Vector2.zero;
+                    Vector2 _loc1 = Vector2.zero;
+                    Vector2 _loc;
                     for (int i = 0; i < LC.RoundBalesHay.Count; i++) {
-                        oH = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).z);
-                        oC = oH - o;
-                        oF = oH - d;
-                        if (Mathf.Abs(LC.RoundBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                        _loc = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).z);
+                        _loc0 = _loc - _c0;
+                        _loc1 = _loc - _c1;
+                        if (Mathf.Abs(LC.RoundBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                             if (hitch_type == HitchType.threept_3) {
                                 show_attach_object_rear = true;
                             } else {
@@ -164,10 +164,10 @@ public class HayEquipmentController : ImplementController {
                         }
                     }
                     for (int i = 0; i < LC.RoundBalesStraw.Count; i++) {
-                        oH = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).z);
-                        oC = oH - o;
-                        oF = oH - d;
-                        if (Mathf.Abs(LC.RoundBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                        _loc = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).z);
+                        _loc0 = _loc - _c0;
+                        _loc1 = _loc - _c1;
+                        if (Mathf.Abs(LC.RoundBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                             if (hitch_type == HitchType.threept_3) {
                                 show_attach_object_rear = true;
                             } else {
@@ -177,10 +177,10 @@ public class HayEquipmentController : ImplementController {
                         }
                     }
                     for (int i = 0; i < LC.SquareBalesHay.Count; i++) {
-                        oH = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).z);
-                        oC = oH - o;
-                        oF = oH - d;
-                        if (Mathf.Abs(LC.SquareBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                        _loc = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).z);
+                        _loc0 = _loc - _c0;
+                        _loc1 = _loc - _c1;
+                        if (Mathf.Abs(LC.SquareBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                             if (hitch_type == HitchType.threept_3) {
                                 show_attach_object_rear = true;
                             } else {
@@ -190,10 +190,10 @@ public class HayEquipmentController : ImplementController {
                         }
                     }
                     for (int i = 0; i < LC.SquareBalesStraw.Count; i++) {
-                        oH = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).z);
-                        oC = oH - o;
-                        oF = oH - d;
-                        if (Mathf.Abs(LC.SquareBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                        _loc = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).z);
+                        _loc0 = _loc - _c0;
+                        _loc1 = _loc - _c1;
+                        if (Mathf.Abs(LC.SquareBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                             if (hitch_type == HitchType.threept_3) {
                                 show_attach_object_rear = true;
                             } else {
@@ -742,20 +742,20 @@ public class HayEquipmentController : ImplementController {
 
     public void AttachDetachObjectsToSpear(int detach, bool is_rpc) {
         if (detach == 0 && attached_PVs.Count == 0) {
-            Vector2 o = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
-            Vector2 d = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
-            Vector2 s = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
-            Vector2 w = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
-            Vector2 ad = d - o;
-            Vector2 ah = s - d;
-            Vector2 oC = Vector2.zero;
-            Vector2 oF = Vector2.zero;
-            Vector2 oH;
+            Vector2 _c0 = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
+            Vector2 _c1 = new Vector2(spear_bale_bounds.transform.localPosition.x - spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
+            Vector2 _c2 = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z + spear_bale_bounds.size.z / 2);
+            Vector2 _c3 = new Vector2(spear_bale_bounds.transform.localPosition.x + spear_bale_bounds.size.x / 2, spear_bale_bounds.transform.localPosition.z - spear_bale_bounds.size.z / 2);
+            Vector2 _c10 = _c1 - _c0;
+            Vector2 _c21 = _c2 - _c1;
+            Vector2 _loc0 = Vector2.zero;
+            Vector2 _loc1 = Vector2.zero;
+            Vector2 _loc;
             for (int i = 0; i < LC.RoundBalesHay.Count; i++) {
-                oH = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).z);
-                oC = oH - o;
-                oF = oH - d;
-                if (Mathf.Abs(LC.RoundBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                _loc = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesHay[i].position).z);
+                _loc0 = _loc - _c0;
+                _loc1 = _loc - _c1;
+                if (Mathf.Abs(LC.RoundBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                     attached_objects.Add(LC.RoundBalesHay[i].gameObject);
                     attachment_FJs.Add(this.gameObject.AddComponent<FixedJoint>());
                     attachment_FJs[attachment_FJs.Count - 1].connectedBody = LC.RoundBalesHay[i].GetComponent<Rigidbody>();
@@ -763,10 +763,10 @@ public class HayEquipmentController : ImplementController {
                 }
             }
             for (int i = 0; i < LC.RoundBalesStraw.Count; i++) {
-                oH = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).z);
-                oC = oH - o;
-                oF = oH - d;
-                if (Mathf.Abs(LC.RoundBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                _loc = new Vector2(this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.RoundBalesStraw[i].position).z);
+                _loc0 = _loc - _c0;
+                _loc1 = _loc - _c1;
+                if (Mathf.Abs(LC.RoundBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                     attached_objects.Add(LC.RoundBalesStraw[i].gameObject);
                     attachment_FJs.Add(this.gameObject.AddComponent<FixedJoint>());
                     attachment_FJs[attachment_FJs.Count - 1].connectedBody = LC.RoundBalesStraw[i].GetComponent<Rigidbody>();
@@ -774,10 +774,10 @@ public class HayEquipmentController : ImplementController {
                 }
             }
             for (int i = 0; i < LC.SquareBalesHay.Count; i++) {
-                oH = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).z);
-                oC = oH - o;
-                oF = oH - d;
-                if (Mathf.Abs(LC.SquareBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                _loc = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesHay[i].position).z);
+                _loc0 = _loc - _c0;
+                _loc1 = _loc - _c1;
+                if (Mathf.Abs(LC.SquareBalesHay[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                     attached_objects.Add(LC.SquareBalesHay[i].gameObject);
                     attachment_FJs.Add(this.gameObject.AddComponent<FixedJoint>());
                     attachment_FJs[attachment_FJs.Count - 1].connectedBody = LC.SquareBalesHay[i].GetComponent<Rigidbody>();
@@ -785,10 +785,10 @@ public class HayEquipmentController : ImplementController {
                 }
             }
             for (int i = 0; i < LC.SquareBalesStraw.Count; i++) {
-                oH = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).z);
-                oC = oH - o;
-                oF = oH - d;
-                if (Mathf.Abs(LC.SquareBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(ad, oC) && Vector2.Dot(ad, oC) <= Vector2.Dot(ad, ad) && 0 <= Vector2.Dot(ah, oF) && Vector2.Dot(ah, oF) <= Vector2.Dot(ah, ah)) {
+                _loc = new Vector2(this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).x, this.transform.InverseTransformPoint(LC.SquareBalesStraw[i].position).z);
+                _loc0 = _loc - _c0;
+                _loc1 = _loc - _c1;
+                if (Mathf.Abs(LC.SquareBalesStraw[i].transform.position.y - spear_bale_bounds.transform.position.y) < spear_bale_bounds.size.y / 2 && 0 <= Vector2.Dot(_c10, _loc0) && Vector2.Dot(_c10, _loc0) <= Vector2.Dot(_c10, _c10) && 0 <= Vector2.Dot(_c21, _loc1) && Vector2.Dot(_c21, _loc1) <= Vector2.Dot(_c21, _c21)) {
                     attached_objects.Add(LC.SquareBalesStraw[i].gameObject);
                     attachment_FJs.Add(this.gameObject.AddComponent<FixedJoint>());
                     attachment_FJs[attachment_FJs.Count - 1].connectedBody = LC.SquareBalesStraw[i].GetComponent<Rigidbody>();
