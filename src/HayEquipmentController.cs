@@ -332,10 +332,10 @@ public class HayEquipmentController : ImplementController {
                             storage -= max_storage;
                             if (PhotonNetwork.isMasterClient) {
                                 if (crop_type == FieldController.CropType.hay_mound_dry) {
-                                    GameObject go = PhotonNetwork.Instantiate("FUSA_Round_Bale_Hay", round_bale_created.transform.position, round_bale_created.transform.rotation, (byte)0);
+                                    GameObject go = PhotonNetwork.Instantiate("FUSA_Round_Bale_Hay", round_bale_created.transform.position, round_bale_created.transform.rotation, 0);
                                     LC.RoundBalesHay.Add(go.transform);
                                 }  else {
-                                    GameObject go = PhotonNetwork.Instantiate("FUSA_Round_Bale_Straw", round_bale_created.transform.position, round_bale_created.transform.rotation, (byte)0);
+                                    GameObject go = PhotonNetwork.Instantiate("FUSA_Round_Bale_Straw", round_bale_created.transform.position, round_bale_created.transform.rotation, 0);
                                     LC.RoundBalesStraw.Add(go.transform);
                                 }
                             }
@@ -369,10 +369,10 @@ public class HayEquipmentController : ImplementController {
                             if (storage >= max_storage) {
                                 if (!LC.playing_multiplayer || PhotonNetwork.isMasterClient) {
                                     if (crop_type == FieldController.CropType.hay_mound_dry) {
-                                        GameObject go = PhotonNetwork.Instantiate("FUSA_Square_Bale_Hay", round_bale_created.transform.position, round_bale_created.transform.rotation, (byte)0);
+                                        GameObject go = PhotonNetwork.Instantiate("FUSA_Square_Bale_Hay", round_bale_created.transform.position, round_bale_created.transform.rotation, 0);
                                         LC.SquareBalesHay.Add(go.transform);
                                     }  else {
-                                        GameObject go = PhotonNetwork.Instantiate("FUSA_Square_Bale_Straw", round_bale_created.transform.position, round_bale_created.transform.rotation, (byte)0);
+                                        GameObject go = PhotonNetwork.Instantiate("FUSA_Square_Bale_Straw", round_bale_created.transform.position, round_bale_created.transform.rotation, 0);
                                         LC.SquareBalesStraw.Add(go.transform);
                                     }
                                 }
@@ -537,14 +537,14 @@ public class HayEquipmentController : ImplementController {
             return;
         }
         if (connected_vehicle.VT == VehicleController.VehicleType.swather) {
-            foreach (Collider i in triggers) {
-                if (FC.FieldAction(FieldController.ActionType.swather, crop_type, i, rake_output_locations[0].position).x == 1) {
+            foreach (Collider trigger in triggers) {
+                if (FC.FieldAction(FieldController.ActionType.swather, crop_type, trigger, rake_output_locations[0].position).x == 1) {
                     cut = true;
                 }
             }
         } else {
-            foreach (Collider i in triggers) {
-                if (FC.FieldAction(FieldController.ActionType.mow, crop_type, i).x == 1) {
+            foreach (Collider trigger in triggers) {
+                if (FC.FieldAction(FieldController.ActionType.mow, crop_type, trigger).x == 1) {
                     cut = true;
                 }
             }
@@ -563,8 +563,8 @@ public class HayEquipmentController : ImplementController {
         if (FC == null) {
             return;
         }
-        foreach (Collider i in triggers) {
-            FC.FieldAction(FieldController.ActionType.ted, crop_type, i);
+        foreach (Collider trigger in triggers) {
+            FC.FieldAction(FieldController.ActionType.ted, crop_type, trigger);
         }
         dirt_level += 0.0033f * Time.deltaTime;
         connected_vehicle.dirt_level += 0.0033f * Time.deltaTime;
@@ -587,8 +587,8 @@ public class HayEquipmentController : ImplementController {
         }
         Vector2 baleOut = Vector2.zero;
         int baleTotal = 0;
-        foreach (Collider i in triggers) {
-            baleOut = FC.FieldAction(FieldController.ActionType.bale, crop_type, i);
+        foreach (Collider trigger in triggers) {
+            baleOut = FC.FieldAction(FieldController.ActionType.bale, crop_type, trigger);
             baleTotal += (int)baleOut.x;
             if (baleOut.y>0) {
                 crop_type = FieldController.CropType.hay_mound_dry;
