@@ -152,15 +152,15 @@ public class SnowPlowController : ImplementController {
                     is_active = ((transform.InverseTransformDirection(attachment_rb.velocity).z) > 0.01f);
                 }
                 triggers_root.localRotation = Quaternion.Euler(transform.localRotation.eulerAngles.x * -1.0f, 0, 0);
-                if ((bool)b_texture) {
+                if (b_texture) {
                     if (storage < 1) {
                         b_texture.gameObject.SetActive(false);
                     } else {
                         b_texture.gameObject.SetActive(true);
                     }
-                    b_texture.localPosition = Vector3.Lerp(be_pos, bf_pos, (float)storage / (float)max_storage);
+                    b_texture.localPosition = Vector3.Lerp(be_pos, bf_pos, (float)storage / max_storage);
 
-                    b_texture.localScale = Vector3.Lerp(be_scale, bf_scale, (float)storage / (float)max_storage);
+                    b_texture.localScale = Vector3.Lerp(be_scale, bf_scale, (float)storage / max_storage);
                 }
             }
             equipment_timer += Time.deltaTime; // prevent multiple updates in one frame. This number effects the loss of snow as well.
@@ -288,20 +288,20 @@ public class SnowPlowController : ImplementController {
                 int y3 = Mathf.RoundToInt(snow_output_location_ext[i].position.z - F3.map_offset.y);
 
                 if (x2 >= 0 && x2 <= 255 && y2 >= 0 && y2 <= 255 && F1.growth_data[x, y, 3] > 40) {
-                    ushort g2 = (ushort)(F1.growth_data[x, y, 3] - 40);
-                    if (g2 > 15 && x3 >= 0 && x3 <= 255 && y3 >= 0 && y3 <= 255) {
+                    ushort snow_moved = (ushort)(F1.growth_data[x, y, 3] - 40);
+                    if (snow_moved > 15 && x3 >= 0 && x3 <= 255 && y3 >= 0 && y3 <= 255) {
                         // Add to receiver.
-                        F2.growth_data[x2, y2, 3] = (ushort)Mathf.Clamp(F2.growth_data[x2, y2, 3] + (g2 * (2f / 3f)), 40, 240);
-                        F3.growth_data[x3, y3, 3] = (ushort)Mathf.Clamp(F3.growth_data[x3, y3, 3] + (g2 * (1f / 3f)), 40, 240);
+                        F2.growth_data[x2, y2, 3] = (ushort)Mathf.Clamp(F2.growth_data[x2, y2, 3] + (snow_moved * (2f / 3f)), 40, 240);
+                        F3.growth_data[x3, y3, 3] = (ushort)Mathf.Clamp(F3.growth_data[x3, y3, 3] + (snow_moved * (1f / 3f)), 40, 240);
                     } else {
-                        F2.growth_data[x2, y2, 3] = (ushort)Mathf.Clamp((F2.growth_data[x2, y2, 3] + g2), 40, 240);
+                        F2.growth_data[x2, y2, 3] = (ushort)Mathf.Clamp((F2.growth_data[x2, y2, 3] + snow_moved), 40, 240);
                     }
 
                     // Remove from sender.
-                    F1.growth_data[x, y, 3] -= g2;
+                    F1.growth_data[x, y, 3] -= snow_moved;
 
                     // Transfer pushback
-                    snow_pushback += g2;
+                    snow_pushback += snow_moved;
 
                     F1.mark_mp_sync_arr[x, y] = true;
                     F2.mark_mp_sync_arr[x2, y2] = true;
@@ -325,17 +325,17 @@ public class SnowPlowController : ImplementController {
             int x = Mathf.RoundToInt(triggers[i].position.x - F1.map_offset.x);
             int y = Mathf.RoundToInt(triggers[i].position.z - F1.map_offset.y);
             if (x >= 0 && x <= 255 && y >= 0 && y <= 255 && F1.growth_data[x, y, 3] > 40) {
-                ushort g2 = (ushort)(F1.growth_data[x, y, 3] - 40);
+                ushort snow_moved = (ushort)(F1.growth_data[x, y, 3] - 40);
 
                 // Remove from sender.
-                F1.growth_data[x, y, 3] -= g2;
+                F1.growth_data[x, y, 3] -= snow_moved;
 
                 // Transfer pushback
-                snow_pushback += g2;
+                snow_pushback += snow_moved;
 
                 F1.mark_mp_sync_arr[x, y] = true;
                 F1.mark_mp_sync = true;
-                storage = Mathf.RoundToInt(Mathf.Clamp((storage + g2), 0, max_storage));
+                storage = Mathf.RoundToInt(Mathf.Clamp((storage + snow_moved), 0, max_storage));
             }
         }
         dirt_level += 0.015f * Time.deltaTime;
@@ -351,13 +351,13 @@ public class SnowPlowController : ImplementController {
             int x = Mathf.RoundToInt(triggers[i].position.x - F1.map_offset.x);
             int y = Mathf.RoundToInt(triggers[i].position.z - F1.map_offset.y);
             if (x >= 0 && x <= 255 && y >= 0 && y <= 255 && F1.growth_data[x, y, 3] < 240) {
-                ushort g2 = (ushort)Mathf.Min(240 - F1.growth_data[x, y, 3], Mathf.CeilToInt(storage / (float)triggers.Length));
-                F1.growth_data[x, y, 3] += g2;
+                ushort snow_moved = (ushort)Mathf.Min(240 - F1.growth_data[x, y, 3], Mathf.CeilToInt(storage / (float)triggers.Length));
+                F1.growth_data[x, y, 3] += snow_moved;
                 // Transfer pushback
-                snow_pushback += g2;
+                snow_pushback += snow_moved;
                 F1.mark_mp_sync_arr[x, y] = true;
                 F1.mark_mp_sync = true;
-                storage = Mathf.RoundToInt(Mathf.Clamp((storage - g2), 0, max_storage));
+                storage = Mathf.RoundToInt(Mathf.Clamp((storage - snow_moved), 0, max_storage));
             }
         }
         dirt_level += 0.015f * Time.deltaTime;
