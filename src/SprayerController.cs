@@ -306,21 +306,21 @@ public class SprayerController : ImplementController {
 	public void Spray()
 	{
 		if (FC == null) return;
-		int _p = 0;
+		int storage_change = 0;
 		for (int i=0; i < triggers.Length; i++)
 		{
-			_p -= (int)FC.FieldAction(FieldController.ActionType.spray, crop_type, triggers[i]).x;
+			storage_change -= (int)FC.FieldAction(FieldController.ActionType.spray, crop_type, triggers[i]).x;
 		}
 
-		if (_p < 0)
+		if (storage_change < 0)
 		{
 			if (use_anhydrous_trailer && connected_trailer != null)
 			{
-				connected_trailer.storage += _p;
+				connected_trailer.storage += storage_change;
 			}
 			else
 			{
-				storage += _p;
+				storage += storage_change;
 			}
 			
 			dirt_level += 0.005f*Time.deltaTime;
