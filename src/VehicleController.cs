@@ -270,7 +270,7 @@ public class VehicleController : MonoBehaviour {
 			ChangeMeshes(false);
 		}
 		if(is_driving && seated || hired_worker){
-			FC = LC.FieldControllers[(int)(Mathf.FloorToInt(transform.position.x / 1024f * 4)) * 4 + (int)(Mathf.FloorToInt(transform.position.z/ 1024f * 4))];
+			FC = LC.FieldControllers[Mathf.FloorToInt(transform.position.x / 1024f * 4) * 4 + Mathf.FloorToInt(transform.position.z/ 1024f * 4)];
 			if(FC != null){
 				if(!gameObject.name.Contains("4730")){
 					for(int i = 0; i < VP.wheels.Length; i++){
@@ -365,8 +365,8 @@ public class VehicleController : MonoBehaviour {
 			}
 			flc.is_enabled = !LC.IC.using_controller || (LC.IC.using_controller && !InputManager.ActiveDevice.LeftBumper.IsPressed);
 			if(VT == VehicleType.combine){
-				grain_texture.localScale = Vector3.Lerp (grain_min_scale, grain_max_scale, (float)storage / (float)max_storage);
-				grain_texture.localPosition = Vector3.Lerp (grain_min_pos, grain_max_pos, (float)storage / (float)max_storage);
+				grain_texture.localScale = Vector3.Lerp (grain_min_scale, grain_max_scale, (float)storage / max_storage);
+				grain_texture.localPosition = Vector3.Lerp (grain_min_pos, grain_max_pos, (float)storage / max_storage);
 			}
 			if(articulated_front != null){
 				cur_articulation = Mathf.MoveTowards (cur_articulation, VP.steerInput * max_articulation, Time.deltaTime * 20);
@@ -1383,9 +1383,9 @@ public class VehicleController : MonoBehaviour {
 		float m = 0;
 
 		for(int i = 0; i < VP.wheels.Length; i++){
-			FCi = LC.FieldControllers[(int)(Mathf.FloorToInt(VP.wheels[i].transform.position.x / 1024f * 4)) * 4 + (int)(Mathf.FloorToInt(VP.wheels[i].transform.position.z/ 1024f * 4))];
-			int x = Mathf.Clamp((int)Mathf.RoundToInt(VP.wheels[i].transform.position.x - FCi.map_offset.x), 0, 255);
-			int z = Mathf.Clamp((int)Mathf.RoundToInt(VP.wheels[i].transform.position.z - FCi.map_offset.y), 0, 255);
+			FCi = LC.FieldControllers[Mathf.FloorToInt(VP.wheels[i].transform.position.x / 1024f * 4) * 4 + Mathf.FloorToInt(VP.wheels[i].transform.position.z/ 1024f * 4)];
+			int x = Mathf.Clamp(Mathf.RoundToInt(VP.wheels[i].transform.position.x - FCi.map_offset.x), 0, 255);
+			int z = Mathf.Clamp(Mathf.RoundToInt(VP.wheels[i].transform.position.z - FCi.map_offset.y), 0, 255);
 			if(LC.is_winter){
 				m += Mathf.Clamp01((FCi.growth_data[x,z,3] - 40) / 200f * 4 - 0.1f) * 0.5f;
 			}else{
