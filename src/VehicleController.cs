@@ -1372,44 +1372,44 @@ public class VehicleController : MonoBehaviour {
 	}
 	void WheelsTerrain(){
 		FieldController FCi = FC;
-		float ti = mud_capability;
+		float wheel_mud_capability = mud_capability;
 		if(using_tracks){
-			ti -= 0.2f;
+			wheel_mud_capability -= 0.2f;
 		}else if(using_duals){
-			ti -= 0.1f;
+			wheel_mud_capability -= 0.1f;
 		}else if(using_narrow_wheels){
-			ti += 0.1f;
+			wheel_mud_capability += 0.1f;
 		}
-		float m = 0;
+		float mud = 0;
 
 		for(int i = 0; i < VP.wheels.Length; i++){
 			FCi = LC.FieldControllers[Mathf.FloorToInt(VP.wheels[i].transform.position.x / 1024f * 4) * 4 + Mathf.FloorToInt(VP.wheels[i].transform.position.z/ 1024f * 4)];
 			int x = Mathf.Clamp(Mathf.RoundToInt(VP.wheels[i].transform.position.x - FCi.map_offset.x), 0, 255);
 			int z = Mathf.Clamp(Mathf.RoundToInt(VP.wheels[i].transform.position.z - FCi.map_offset.y), 0, 255);
 			if(LC.is_winter){
-				m += Mathf.Clamp01((FCi.growth_data[x,z,3] - 40) / 200f * 4 - 0.1f) * 0.5f;
+				mud += Mathf.Clamp01((FCi.growth_data[x,z,3] - 40) / 200f * 4 - 0.1f) * 0.5f;
 			}else{
 				if(FCi.growth_data[x,z,6] == 2){
-					m = (Mathf.Clamp(LC.globalMoisture - 50, 0, 50)/50f);
+					mud = (Mathf.Clamp(LC.globalMoisture - 50, 0, 50)/50f);
 					if(LC.easy_mud){
-						m *= 0.6666f;
+						mud *= 0.6666f;
 					}
 				}
 			}
 			if(FCi.growth_data[x,z,6] == 2 || LC.is_winter){
 				if(!LC.is_winter){
-					VP.wheels[i].terrain_modifier = Mathf.Lerp(VP.wheels[i].terrain_modifier, Mathf.Exp(ti) * (m + Mathf.PerlinNoise(x * 0.03f, z * 0.03f) * 0.1f), Time.deltaTime * VP.velMag * 0.1f);
+					VP.wheels[i].terrain_modifier = Mathf.Lerp(VP.wheels[i].terrain_modifier, Mathf.Exp(wheel_mud_capability) * (mud + Mathf.PerlinNoise(x * 0.03f, z * 0.03f) * 0.1f), Time.deltaTime * VP.velMag * 0.1f);
 				}
 				
 			}else{
 				VP.wheels[i].terrain_modifier = Mathf.Lerp(VP.wheels[i].terrain_modifier, 0, Time.deltaTime * VP.velMag * 0.1f);
 			}
 		}
-		if(m > 0){
+		if(mud > 0){
 			if(!LC.is_winter){
-				VP.rb.drag = Mathf.Clamp(Mathf.Exp(m*6.39f)*0.01f, VP.rb.mass * 0.03f, 6f);
+				VP.rb.drag = Mathf.Clamp(Mathf.Exp(mud*6.39f)*0.01f, VP.rb.mass * 0.03f, 6f);
 			}else{
-				VP.rb.drag = Mathf.Clamp(Mathf.Exp(Mathf.Exp(ti) * m*6.39f)*0.01f, VP.rb.mass * 0.03f, 10f);
+				VP.rb.drag = Mathf.Clamp(Mathf.Exp(Mathf.Exp(wheel_mud_capability) * mud*6.39f)*0.01f, VP.rb.mass * 0.03f, 10f);
 			}
 		}else{
 			VP.rb.drag = Mathf.Lerp(VP.rb.drag, VP.rb.mass * 0.03f, Time.deltaTime);
