@@ -1306,14 +1306,14 @@ public class VehicleController : MonoBehaviour {
 	public void HireWorker()
 	{
 		if((connected_implement != null && !is_towed && connected_implement.is_hireable) || (fh_connected_implement != null && !is_towed && fh_connected_implement.is_hireable)){
-			Transform T2 = null;
+			Transform first_waypoint = null;
 			if(VT == VehicleType.forage_harvester){
-				T2 = AIW.SetupWaypoints(fh_connected_implement.FC, fh_connected_implement.working_width);
+				first_waypoint = AIW.SetupWaypoints(fh_connected_implement.FC, fh_connected_implement.working_width);
 			}else{
-				T2 = AIW.SetupWaypoints(connected_implement.FC, connected_implement.working_width);
+				first_waypoint = AIW.SetupWaypoints(connected_implement.FC, connected_implement.working_width);
 			}
-			if(T2 != null){
-				FAI.target = T2;
+			if(first_waypoint != null){
+				FAI.target = first_waypoint;
 				FAI.reverse = false;
 				FAI.enabled = true;
 				FAI.is_towed = false;
