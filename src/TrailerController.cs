@@ -504,9 +504,9 @@ public class TrailerController : ImplementController
 					}
 					else
 					{
-						int _s = nearby_planter.storage;
+						int storage_before = nearby_planter.storage;
 						nearby_planter.storage = Mathf.Clamp( (int)( nearby_planter.storage + LC.PlayerMoney / 0.333f ) , 0, nearby_planter.max_storage );
-						LC.SubtractMoney( 0.333f * ( nearby_planter.storage - _s ) );
+						LC.SubtractMoney( 0.333f * ( nearby_planter.storage - storage_before ) );
 					}
 				}
 			}
