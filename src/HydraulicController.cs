@@ -20,7 +20,7 @@ public class HydraulicController : MonoBehaviour
 	{
 		for (int i = 0; i < cylinder.Length; i++)
 		{
-			cylinder[i].LookAt(pivot_lookat[i], base.transform.up);
+			cylinder[i].LookAt(pivot_lookat[i], transform.up);
 		}
 		if (go_in)
 		{
