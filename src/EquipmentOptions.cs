@@ -69,9 +69,9 @@ public class EquipmentOptions : MonoBehaviour {
 		}
 		//The implement this vehicle had hitched when saved
 		if(VC != null && !string.IsNullOrEmpty(VC.UID_IMPLEMENT)){
-			foreach(ImplementController i in VC.LC.Implements){
-				if(i.UID == VC.UID_IMPLEMENT){
-					VC.ConnectImplement(i, false);
+			foreach(ImplementController implement in VC.LC.Implements){
+				if(implement.UID == VC.UID_IMPLEMENT){
+					VC.ConnectImplement(implement, false);
 				}
 			}
 		}
