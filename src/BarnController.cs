@@ -270,67 +270,67 @@ public class BarnController : MonoBehaviour {
 	void PopulatePrefabs() {
 		for (int i = 0; i < cows.Count; i++) {
 			if (!animal_gameobjects.Keys.Contains(cows[i])) {
-				GameObject tempgo;
-				GameObject childtempgo = null;
+				GameObject animal_go;
+				GameObject calf_go = null;
 				if (cows[i].animal_sex == Animal.AnimalSex.steer) {
 					if (cows[i].animal_type == Animal.AnimalType.beef_cow_angus) {
-						tempgo = Instantiate(BeefSteerAngusPrefab);
+						animal_go = Instantiate(BeefSteerAngusPrefab);
 					} else {
-						tempgo = Instantiate(BeefSteerHerefordPrefab);
+						animal_go = Instantiate(BeefSteerHerefordPrefab);
 					}
 				} else if (cows[i].animal_sex == Animal.AnimalSex.bull) {
 					if (cows[i].animal_type == Animal.AnimalType.beef_cow_angus) {
-						tempgo = Instantiate(BeefBullAngusPrefab);
+						animal_go = Instantiate(BeefBullAngusPrefab);
 					} else {
-						tempgo = Instantiate(BeefBullHerefordPrefab);
+						animal_go = Instantiate(BeefBullHerefordPrefab);
 					}
 				} else {
 					if (cows[i].animal_type == Animal.AnimalType.beef_cow_angus) {
-						tempgo = Instantiate(BeefCowAngusPrefab);
+						animal_go = Instantiate(BeefCowAngusPrefab);
 						if (cows[i].child_id != null && cows[i].child_id.Length > 1 && cows[i].child_age > 1f && 
 						    !animal_child_gameobjects.Keys.Contains(cows[i])) {
-							childtempgo = Instantiate(BeefCalfAngusPrefab);
+							calf_go = Instantiate(BeefCalfAngusPrefab);
 						}
 					} else {
-						tempgo = Instantiate(BeefCowHerefordPrefab);
+						animal_go = Instantiate(BeefCowHerefordPrefab);
 						if (cows[i].child_id != null && cows[i].child_id.Length > 1 && cows[i].child_age > 1f && 
 						    !animal_child_gameobjects.Keys.Contains(cows[i])) {
-							childtempgo = Instantiate(BeefCalfHerefordPrefab);
+							calf_go = Instantiate(BeefCalfHerefordPrefab);
 						}
 					}
 				}
 				if (cows[i].barn_number == 0) {
-					tempgo.transform.position = new Vector3(UnityEngine.Random.Range(12f, 169f), 30, UnityEngine.Random.Range(492f, 592f));
-					if (childtempgo != null) {
-						childtempgo.transform.position = new Vector3(UnityEngine.Random.Range(12f, 169f), 30, UnityEngine.Random.Range(492f, 592f));
+					animal_go.transform.position = new Vector3(UnityEngine.Random.Range(12f, 169f), 30, UnityEngine.Random.Range(492f, 592f));
+					if (calf_go != null) {
+						calf_go.transform.position = new Vector3(UnityEngine.Random.Range(12f, 169f), 30, UnityEngine.Random.Range(492f, 592f));
 					}
 				} else if (cows[i].barn_number == 1) {
-					tempgo.transform.position = new Vector3(UnityEngine.Random.Range(434f, 499f), 24, UnityEngine.Random.Range(395f, 490f));
-					if (childtempgo != null) {
-						childtempgo.transform.position = new Vector3(UnityEngine.Random.Range(434f, 499f), 24, UnityEngine.Random.Range(395f, 490f));
+					animal_go.transform.position = new Vector3(UnityEngine.Random.Range(434f, 499f), 24, UnityEngine.Random.Range(395f, 490f));
+					if (calf_go != null) {
+						calf_go.transform.position = new Vector3(UnityEngine.Random.Range(434f, 499f), 24, UnityEngine.Random.Range(395f, 490f));
 					}
 				} else if (cows[i].barn_number == 2) {
 					if (UnityEngine.Random.Range(0, 2) == 0) {
-						tempgo.transform.position = new Vector3(UnityEngine.Random.Range(400f, 500f), 30, UnityEngine.Random.Range(235f, 350f));
-						if (childtempgo != null) {
-							childtempgo.transform.position = new Vector3(UnityEngine.Random.Range(400f, 500f), 30, UnityEngine.Random.Range(235f, 350f));
+						animal_go.transform.position = new Vector3(UnityEngine.Random.Range(400f, 500f), 30, UnityEngine.Random.Range(235f, 350f));
+						if (calf_go != null) {
+							calf_go.transform.position = new Vector3(UnityEngine.Random.Range(400f, 500f), 30, UnityEngine.Random.Range(235f, 350f));
 						}
 					} else {
-						tempgo.transform.position = new Vector3(UnityEngine.Random.Range(290f, 400f), 24, UnityEngine.Random.Range(255f, 310f));
-						if (childtempgo != null) {
-							childtempgo.transform.position = new Vector3(UnityEngine.Random.Range(290f, 400f), 24, UnityEngine.Random.Range(255f, 310f));
+						animal_go.transform.position = new Vector3(UnityEngine.Random.Range(290f, 400f), 24, UnityEngine.Random.Range(255f, 310f));
+						if (calf_go != null) {
+							calf_go.transform.position = new Vector3(UnityEngine.Random.Range(290f, 400f), 24, UnityEngine.Random.Range(255f, 310f));
 						}
 					}
 				}
-				tempgo.GetComponent<AnimalAI>().BC = this;
-				tempgo.GetComponent<AnimalAI>().barn_number = cows[i].barn_number;				
-				tempgo.GetComponent<AnimalAI>().raycast_timer = UnityEngine.Random.Range(0f, 1f);
-				animal_gameobjects.Add(cows[i], tempgo);
-				if (childtempgo != null) {
-					childtempgo.GetComponent<AnimalAI>().BC = this;
-					childtempgo.GetComponent<AnimalAI>().barn_number = cows[i].barn_number;
-					childtempgo.GetComponent<AnimalAI>().raycast_timer = UnityEngine.Random.Range(0f, 1f);
-					animal_child_gameobjects.Add(cows[i], childtempgo);
+				animal_go.GetComponent<AnimalAI>().BC = this;
+				animal_go.GetComponent<AnimalAI>().barn_number = cows[i].barn_number;				
+				animal_go.GetComponent<AnimalAI>().raycast_timer = UnityEngine.Random.Range(0f, 1f);
+				animal_gameobjects.Add(cows[i], animal_go);
+				if (calf_go != null) {
+					calf_go.GetComponent<AnimalAI>().BC = this;
+					calf_go.GetComponent<AnimalAI>().barn_number = cows[i].barn_number;
+					calf_go.GetComponent<AnimalAI>().raycast_timer = UnityEngine.Random.Range(0f, 1f);
+					animal_child_gameobjects.Add(cows[i], calf_go);
 				}
 			}
 		}
