@@ -369,23 +369,23 @@ public class BarnController : MonoBehaviour {
 		}
 	}
 	public void WeanCalf(Animal animal) {
-		Animal tempanimal = new Animal();
-		tempanimal.animal_id = animal.child_id;
+		Animal calf = new Animal();
+		calf.animal_id = animal.child_id;
 		int newsex = UnityEngine.Random.Range(0, 2);
 		if (newsex == 0) {
-		tempanimal.animal_sex = Animal.AnimalSex.steer;
+		calf.animal_sex = Animal.AnimalSex.steer;
 		} else
-		tempanimal.animal_sex = Animal.AnimalSex.heifer;
-		tempanimal.animal_type = animal.animal_type;
-		tempanimal.production = 550;
-		tempanimal.hunger = 0;
-		tempanimal.barn_number = animal.barn_number;
-		tempanimal.age = 57600;		
+		calf.animal_sex = Animal.AnimalSex.heifer;
+		calf.animal_type = animal.animal_type;
+		calf.production = 550;
+		calf.hunger = 0;
+		calf.barn_number = animal.barn_number;
+		calf.age = 57600;		
 
 		animal.child_id = string.Empty;
 		animal.child_age = 0f;
 
-		AddAnimal(tempanimal);
+		AddAnimal(calf);
 		if (animal_child_gameobjects.Keys.Contains(animal)) {
             Destroy(animal_child_gameobjects[animal]);
             animal_child_gameobjects.Remove(animal);
