@@ -140,11 +140,11 @@ public class DairyFarmController : MonoBehaviour {
 	public void AddAnimal(Animal animal) {
 		if (dairy_cows.Contains(animal) == false) {
 			dairy_cows.Add(animal);
-			GameObject tempgo = Instantiate(DairyCowPrefab);
-			tempgo.transform.position = new Vector3(transform.position.x + Random.Range(-pen_size.x / 2f, pen_size.x / 2f), transform.position.y, transform.position.z + Random.Range(-pen_size.y / 2f, pen_size.y / 2f));
-			tempgo.GetComponent<AnimalAI>().DFC = this;
-			tempgo.GetComponent<AnimalAI>().raycast_timer = Random.Range(0f, 1f);
-			animal_gameobjects.Add(animal, tempgo);
+			GameObject animal_go = Instantiate(DairyCowPrefab);
+			animal_go.transform.position = new Vector3(transform.position.x + Random.Range(-pen_size.x / 2f, pen_size.x / 2f), transform.position.y, transform.position.z + Random.Range(-pen_size.y / 2f, pen_size.y / 2f));
+			animal_go.GetComponent<AnimalAI>().DFC = this;
+			animal_go.GetComponent<AnimalAI>().raycast_timer = Random.Range(0f, 1f);
+			animal_gameobjects.Add(animal, animal_go);
 		}
 	}
 

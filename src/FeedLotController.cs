@@ -127,26 +127,26 @@ public class FeedLotController : MonoBehaviour {
 	public void AddAnimal(Animal animal) {
 		if (feedlot_cows.Contains(animal) == false) {
 			feedlot_cows.Add(animal);
-			GameObject tempgo;
+			GameObject animal_go;
 			if (animal.animal_sex == Animal.AnimalSex.steer) {
 				if (animal.animal_type == Animal.AnimalType.beef_cow_angus) {
-					tempgo = Instantiate(BeefSteerAngusPrefab);
+					animal_go = Instantiate(BeefSteerAngusPrefab);
 				} else {
-					tempgo = Instantiate(BeefSteerHerefordPrefab);
+					animal_go = Instantiate(BeefSteerHerefordPrefab);
 				}
 			} else {
 				if (animal.animal_type == Animal.AnimalType.beef_cow_angus) {
-					tempgo = Instantiate(BeefCowAngusPrefab);
+					animal_go = Instantiate(BeefCowAngusPrefab);
 				} else {
-					tempgo = Instantiate(BeefCowHerefordPrefab);
+					animal_go = Instantiate(BeefCowHerefordPrefab);
 				}
 			}
 			Vector2 spot = GetNewWaypoint(animal.barn_number);
-			tempgo.transform.position = new Vector3(spot.x, transform.position.y, spot.y);
-			tempgo.GetComponent<AnimalAI>().FLC = this;
-			tempgo.GetComponent<AnimalAI>().barn_number = animal.barn_number;
-			tempgo.GetComponent<AnimalAI>().raycast_timer = Random.Range(0f, 1f);
-			animal_gameobjects.Add(animal, tempgo);
+			animal_go.transform.position = new Vector3(spot.x, transform.position.y, spot.y);
+			animal_go.GetComponent<AnimalAI>().FLC = this;
+			animal_go.GetComponent<AnimalAI>().barn_number = animal.barn_number;
+			animal_go.GetComponent<AnimalAI>().raycast_timer = Random.Range(0f, 1f);
+			animal_gameobjects.Add(animal, animal_go);
 		}
 	}
 
