@@ -44,11 +44,11 @@ public class DairyFarmController : MonoBehaviour {
 				// if the cow is hungry, it eats TMR from the fullest mound and its milk production follows the TMR's quality
 				dairy_cows[i].hunger = Mathf.Clamp(dairy_cows[i].hunger + feed_rate * update_timer * 0.5f, 0f, 100f);
 				if (dairy_cows[i].hunger > 10f) {
-					int m = FullestMound(feed_mounds_storage);
-					if (feed_mounds_storage[m] >= feed_rate * update_timer) {
+					int mound = FullestMound(feed_mounds_storage);
+					if (feed_mounds_storage[mound] >= feed_rate * update_timer) {
 						dairy_cows[i].hunger = Mathf.Clamp(dairy_cows[i].hunger - feed_rate * update_timer, 0f, 100f);
-						dairy_cows[i].production = Mathf.MoveTowards(dairy_cows[i].production, 100f * feed_mound_quality[m], production_rate * update_timer);
-						feed_mounds_storage[m] -= feed_rate * update_timer;
+						dairy_cows[i].production = Mathf.MoveTowards(dairy_cows[i].production, 100f * feed_mound_quality[mound], production_rate * update_timer);
+						feed_mounds_storage[mound] -= feed_rate * update_timer;
 					}
 				}
 				if (dairy_cows[i].hunger <= 90f) {
@@ -120,13 +120,13 @@ public class DairyFarmController : MonoBehaviour {
 
 	// the dairy's ration is silage and feed 2:1, as the mixer wagon loads it at the dairy
 	public bool AddToFeedMound(string mound_name, string ratio, int amount) {
-		int m = MoundIndex(mound_name);
-		if (feed_mounds_storage[m] >= max_feed_per_mound) {
+		int mound = MoundIndex(mound_name);
+		if (feed_mounds_storage[mound] >= max_feed_per_mound) {
 			return false;
 		}
 		float quality = TMRQuality(ratio, new float[] {0f, 0f, 1f / 3f, 2f / 3f});
-		feed_mound_quality[m] = (feed_mound_quality[m] * feed_mounds_storage[m] + quality * amount) / (feed_mounds_storage[m] + amount);
-		feed_mounds_storage[m] += amount;
+		feed_mound_quality[mound] = (feed_mound_quality[mound] * feed_mounds_storage[mound] + quality * amount) / (feed_mounds_storage[mound] + amount);
+		feed_mounds_storage[mound] += amount;
 		return true;
 	}
 

@@ -58,11 +58,11 @@ public class FeedLotController : MonoBehaviour {
 				// if the animal is hungry, it eats TMR from the fullest mound of its lot and gains by the TMR's quality
 				feedlot_cows[i].hunger = Mathf.Clamp(feedlot_cows[i].hunger + feed_rate * update_timer * 0.5f, 0f, 100f);
 				if (feedlot_cows[i].hunger > 10f) {
-					int m = DairyFarmController.FullestMound(mounds);
-					if (mounds[m] >= feed_rate * update_timer) {
+					int mound = DairyFarmController.FullestMound(mounds);
+					if (mounds[mound] >= feed_rate * update_timer) {
 						feedlot_cows[i].hunger = Mathf.Clamp(feedlot_cows[i].hunger - feed_rate * update_timer, 0f, 100f);
-						feedlot_cows[i].production = Mathf.Clamp(feedlot_cows[i].production + weight_gain_rate * quality[m] * update_timer, minimum_weight, maximum_weight);
-						mounds[m] -= feed_rate * update_timer;
+						feedlot_cows[i].production = Mathf.Clamp(feedlot_cows[i].production + weight_gain_rate * quality[mound] * update_timer, minimum_weight, maximum_weight);
+						mounds[mound] -= feed_rate * update_timer;
 					}
 				}
 				manure_level += manure_rate * update_timer;
@@ -105,13 +105,13 @@ public class FeedLotController : MonoBehaviour {
 	public bool AddToFeedMound(string mound_name, string ratio, int amount, int barn_number) {
 		float[] mounds = barn_number == 1 ? feed_mounds_storage2 : feed_mounds_storage1;
 		float[] quality = barn_number == 1 ? feed_mound_quality2 : feed_mound_quality1;
-		int m = DairyFarmController.MoundIndex(mound_name);
-		if (mounds[m] >= max_feed_per_mound) {
+		int mound = DairyFarmController.MoundIndex(mound_name);
+		if (mounds[mound] >= max_feed_per_mound) {
 			return false;
 		}
-		float q = DairyFarmController.TMRQuality(ratio, new float[] {0f, 0f, 2f / 3f, 1f / 3f});
-		quality[m] = (quality[m] * mounds[m] + q * amount) / (mounds[m] + amount);
-		mounds[m] += amount;
+		float load_quality = DairyFarmController.TMRQuality(ratio, new float[] {0f, 0f, 2f / 3f, 1f / 3f});
+		quality[mound] = (quality[mound] * mounds[mound] + load_quality * amount) / (mounds[mound] + amount);
+		mounds[mound] += amount;
 		return true;
 	}
 
