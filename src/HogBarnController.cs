@@ -40,14 +40,14 @@ public class HogBarnController : MonoBehaviour
 			hogs[i].hunger = Mathf.Clamp(hogs[i].hunger + feed_rate * Time.deltaTime * 0.5f * LC.daySpeed, 0f, 100f);
 			if (hogs[i].hunger > 10f)
 			{
-				if (hogs[i].barn_number == 0 && feed_level_barn0 >= (double)(feed_rate * Time.deltaTime * LC.daySpeed))
+				if (hogs[i].barn_number == 0 && feed_level_barn0 >= feed_rate * Time.deltaTime * LC.daySpeed)
 				{
 					hogs[i].hunger = Mathf.Clamp(hogs[i].hunger - feed_rate * Time.deltaTime * LC.daySpeed, 0f, 100f);
 					hogs[i].production = Mathf.Clamp(hogs[i].production + weight_gain_rate * Time.deltaTime * LC.daySpeed, minimum_weight, maximum_weight);
 					feed_level_barn0 -= feed_rate * Time.deltaTime * LC.daySpeed;
 					manure_level += manure_rate * Time.deltaTime * LC.daySpeed;
 				}
-				else if (hogs[i].barn_number == 1 && feed_level_barn1 >= (double)(feed_rate * Time.deltaTime * LC.daySpeed))
+				else if (hogs[i].barn_number == 1 && feed_level_barn1 >= feed_rate * Time.deltaTime * LC.daySpeed)
 				{
 					hogs[i].hunger = Mathf.Clamp(hogs[i].hunger - feed_rate * Time.deltaTime * LC.daySpeed, 0f, 100f);
 					hogs[i].production = Mathf.Clamp(hogs[i].production + weight_gain_rate * Time.deltaTime * LC.daySpeed, minimum_weight, maximum_weight);
