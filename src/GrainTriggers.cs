@@ -124,7 +124,7 @@ public class GrainTriggers : MonoBehaviour {
 						return;
 					}
 					if (is_mixer_wagon == true) {	//if this is a mixer wagon loaing trigger
-						string s = TC.mixer_hay.ToString ("0.000") + ":" + TC.mixer_straw.ToString ("0.000") + ":" + TC.mixer_feed.ToString ("0.000") + ":" + TC.mixer_silage.ToString ("0.000");
+						string mixer_ratio = TC.mixer_hay.ToString ("0.000") + ":" + TC.mixer_straw.ToString ("0.000") + ":" + TC.mixer_feed.ToString ("0.000") + ":" + TC.mixer_silage.ToString ("0.000");
 						int amount = 0;
 						if (TC.mixer_hay > 0) {
 							amount += 3;
@@ -138,7 +138,7 @@ public class GrainTriggers : MonoBehaviour {
 						if (TC.mixer_silage > 0) {
 							amount += 6;
 						}
-						if (IC.is_active && GT.ReceiveGrain(IC.crop_type, 0, Mathf.Clamp (amount, 0, IC.storage),s)) {
+						if (IC.is_active && GT.ReceiveGrain(IC.crop_type, 0, Mathf.Clamp (amount, 0, IC.storage),mixer_ratio)) {
 							IC.storage -= Mathf.Clamp (amount, 0, IC.storage);
 							if (TC.mixer_hay > 0) {
 								TC.mixer_hay = Mathf.Clamp01 (TC.mixer_hay - 3f / TC.max_storage);
