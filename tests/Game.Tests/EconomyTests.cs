@@ -7,7 +7,7 @@ using CT = FieldController.CropType;
 
 namespace Game.Tests
 {
-	// Issue 10 (J24-J30): grain hauling and sales, the grain platform, the market, bales and logs, land and buildings,
+	// Grain hauling and sales, the grain platform, the market, bales and logs, land and buildings,
 	// the dealership, the equipment map; then the rules they rest on.
 	public class EconomyTests : HostTest
 	{

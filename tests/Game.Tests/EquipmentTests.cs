@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 8 (J06, J07, J09, J10): on foot to a vehicle and in and out, driving, refills that are paid for, the implements' buttons,
+	// On foot to a vehicle and in and out, driving, refills that are paid for, the implements' buttons,
 	// the loader and the pulling sled; then the rules they rest on. The starter kit: Vehicles [0] truck, [1] ATV, [2] IH 1086,
 	// [3] combine; Implements [0] header trailer, [1] plow, [2] grain wagon, [3] draper header, [4] drill.
 	public class EquipmentTests : HostTest
@@ -31,8 +31,6 @@ namespace Game.Tests
 		{
 			return vc.VP.localVelocity.z;
 		}
-
-		// ---- J06 ----
 
 		[Fact]
 		public void J06_OnFootToTheDoorInAlongTheCameraPathSwitchDriveFromTheMapOutAndHome()
@@ -106,8 +104,6 @@ namespace Game.Tests
 			Assert.True(LC.Player.activeSelf);
 		}
 
-		// ---- J07 ----
-
 		[Fact]
 		public void J07_ThrottleAndSteeringDriveTheTractorWhichBurnsFuelAgesAndGetsDirty()
 		{
@@ -172,8 +168,6 @@ namespace Game.Tests
 			Assert.Equal(0f, Speed(Tractor), 2);
 			Assert.Contains("header_fuel_text: \"0%\"", Run("screen"));
 		}
-
-		// ---- J09 ----
 
 		Transform Hydrant { get { return LC.fuel_hydrants[0]; } }
 
@@ -274,8 +268,6 @@ namespace Game.Tests
 			Run("frames 1");
 			Assert.True(LC.show_fuel);
 		}
-
-		// ---- J10 ----
 
 		[Fact]
 		public void J10_ImplementButtonsTheLoaderGrappleAndThePullingSled()

@@ -7,7 +7,7 @@ using CT = FieldController.CropType;
 
 namespace Game.Tests
 {
-	// Issue 9, part 2: forage harvest (J18), snow work (J19), hired worker (J20), GPS line (J21), crop duster (J22), foliage mesh (J23).
+	// Forage harvest, snow work, hired worker, GPS line, crop duster, foliage mesh.
 	// Field 6 (purchased, workable inside 16..240) lies at x 256..512, z 512..768; vehicles are set down there facing +z and driven.
 	public class FieldServiceTests : HostTest
 	{

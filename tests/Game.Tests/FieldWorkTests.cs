@@ -9,7 +9,7 @@ using AT = FieldController.ActionType;
 
 namespace Game.Tests
 {
-	// Issue 9 part 1: field work J12-J17 and the field rules. Field n lies at x 256*(n/4), z 256*(n%4); its cell [i,j] is the
+	// Field work and the field rules. Field n lies at x 256*(n/4), z 256*(n%4); its cell [i,j] is the
 	// square metre at (x0+i, z0+j), workable ground 16..240. Fields 5 (grass, the home yard) and 6 (bare) start purchased.
 	public class FieldWorkTests : HostTest
 	{

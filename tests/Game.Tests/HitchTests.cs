@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 8, part 2: hitch and unhitch, second implement, transport trailer, tow rope (J08); flatbed straps, header trailer (J11); then hitch type matching.
+	// Hitch and unhitch, second implement, transport trailer, tow rope; flatbed straps, header trailer; then hitch type matching.
 	// A new game holds the pickup truck the game spawns (Vehicles 0) and the first starter kit: ATV 1, tractor 2, combine 3;
 	// Implements: header trailer 0 (with the draper on it), plow 1, grain wagon 2, draper 3, drill 4.
 	public class HitchTests : HostTest

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 7: InterfaceController's per-frame part (buttons, header, messages J45, purchase prompt J28,
-	// livestock load button) and the four slips it rests on.
+	// InterfaceController's per-frame part (buttons, header, messages, purchase prompt,
+	// livestock load button) and the rules it rests on.
 	public class HudTests : HostTest
 	{
 

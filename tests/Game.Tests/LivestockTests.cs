@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 11: J31-J38, pastures, hog barns, dairy, feedlot, livestock dealer and trailer, mixer and feed wagons,
+	// Pastures, hog barns, dairy, feedlot, livestock dealer and trailer, mixer and feed wagons,
 	// animals moving, the livestock tab; then the rules they rest on.
 	public class LivestockTests : HostTest
 	{
@@ -375,7 +375,7 @@ namespace Game.Tests
 			Assert.Contains("\"Barn Feed: 0% | Silo: 0% | Feed Bins: 0% | Milk: 0 Gal.\"", Run("screen"));
 		}
 
-		// ---- the rules the jobs rest on ----
+		// ---- the rules they rest on ----
 
 		[Fact]
 		public void HungerCostsWeightThenHealthToDeathWhileFedAnimalsHeal()

@@ -12,8 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 12, part 2: tornado (J44), cloud backup (J46), money recovery (J47), multiplayer (J48), scene scripts (J49).
-	// J45 (messages) is HudTests.J45_MessagesShowOldestFirstEachForItsTime.
+	// Tornado, cloud backup, money recovery, multiplayer, scene scripts.
 	public class ServicesTests : HostTest
 	{
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// J01-J03: the start menu, a new single-player game, loading it on a new start, autosave.
+	// The start menu, a new single-player game, loading it on a new start, autosave.
 	public class StartTests : HostTest
 	{
 		void NewGame(int tractor)

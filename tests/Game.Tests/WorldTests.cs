@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 12, part 1: menus (J04), settings (J05), weather and seasons (J39), fields map (J40), hunting (J41),
-	// chainsaw (J42), garden hose (J43), and the rules they rest on.
+	// Menus, settings, weather and seasons, fields map, hunting,
+	// chainsaw, garden hose, and the rules they rest on.
 	public class WorldTests : HostTest
 	{
 		InterfaceController IC { get { return LC.IC; } }
@@ -22,8 +22,6 @@ namespace Game.Tests
 		{
 			return v.ToString(CultureInfo.InvariantCulture);
 		}
-
-		// ---- J04 ----
 
 		[Fact]
 		public void J04_StartMenuHelpTutorialsStorePanelsLinksAndQuit()
@@ -94,8 +92,6 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- J05 ----
-
 		[Fact]
 		public void J05_SettingsTakeEffectAreSavedAndComeBackOnTheNextStart()
 		{
@@ -134,8 +130,6 @@ namespace Game.Tests
 			Assert.Equal(1080, Screen.height);
 			Assert.Equal(2, IC.resolutionLevel);
 		}
-
-		// ---- J39 ----
 
 		[Fact]
 		public void J39_TheForecastDrivesTheClockMonthsChangeTheSeasonAndThePanelShowsThreeDays()
@@ -224,8 +218,6 @@ namespace Game.Tests
 			Assert.False(UWF.YearWeather.Concat(UWF.YearWeatherAfternoon).All(w => w == 8));
 		}
 
-		// ---- J40 ----
-
 		[Fact]
 		public void J40_TheMapPaintsTheShownQuadrantByFieldType()
 		{
@@ -276,8 +268,6 @@ namespace Game.Tests
 			Assert.Equal(new Color32(255, 235, 4, 255), (Color32)IC.map_texture.GetPixel(300, 300));
 			LC.FieldControllers[4] = f4;
 		}
-
-		// ---- J41 ----
 
 		// looks down at the stand's deer (pitch from the camera), as a player drags the look pad
 		void Aim(DeerStand stand)
@@ -332,8 +322,6 @@ namespace Game.Tests
 			Assert.Null(stand.spawned_deer);
 		}
 
-		// ---- J42 ----
-
 		[Fact]
 		public void J42_TheChainsawFellsTheNearestTreeIntoALogAndTheSaveKeepsItFelled()
 		{
@@ -366,8 +354,6 @@ namespace Game.Tests
 			Assert.Equal(9, Enumerable.Range(0, 10).Count(i => LC.WoodsOneLogTreesRoot.GetChild(i).gameObject.activeSelf));
 			Assert.True(Enumerable.Range(0, 10).All(i => LC.WoodsTwoLogTreesRoot.GetChild(i).gameObject.activeSelf));
 		}
-
-		// ---- J43 ----
 
 		[Fact]
 		public void J43_TheGardenHoseAtAHydrantWashesTheDirtOffAVehicle()
