@@ -359,10 +359,10 @@ namespace Game.Tests
 		public void J43_TheGardenHoseAtAHydrantWashesTheDirtOffAVehicle()
 		{
 			NewGame();
-			VehicleController atv = LC.Vehicles[0];
+			VehicleController truck = LC.Vehicles[0];
 			Transform hydrant = LC.fuel_hydrants[0];
-			atv.transform.position = hydrant.position + new Vector3(0, 0, 6);
-			atv.dirt_level = 0.5f;
+			truck.transform.position = hydrant.position + new Vector3(0, 0, 6);
+			truck.dirt_level = 0.5f;
 			// 10 m from the hydrant: no hose
 			LC.Player.transform.position = hydrant.position + new Vector3(0, 1, -10);
 			LC.Player.transform.rotation = Quaternion.identity;
@@ -374,11 +374,11 @@ namespace Game.Tests
 			Assert.Contains("buttonGardenHose: button", Run("screen"));
 			Run("tap InterfaceController.ButtonGardenHose", "frames 10");
 			Assert.True(LC.gardenhose.activeSelf);
-			float washed = atv.dirt_level;
+			float washed = truck.dirt_level;
 			Assert.InRange(washed, 0.4f, 0.495f);
 			Run("tap InterfaceController.ButtonGardenHose", "frames 10");
 			Assert.False(LC.gardenhose.activeSelf);
-			Assert.Equal(washed, atv.dirt_level);
+			Assert.Equal(washed, truck.dirt_level);
 
 			// walking off more than 20 m from the hydrant puts the hose away
 			Run("tap InterfaceController.ButtonGardenHose", "frames 1", "axis Vertical -1", "dt 0.1", "frames 40", "axis Vertical 0", "frames 1");
