@@ -1,5 +1,4 @@
 using System.IO;
-using Host;
 using UnityEngine;
 using Xunit;
 
@@ -74,7 +73,7 @@ namespace Game.Tests
 			Assert.True(Vector3.Distance(wagon, LC.Implements[2].transform.position) > 3);
 
 			// autosave once 600 s of game time have passed (the wait is shortened to its last 10 s)
-			((LevelController)Shell.One("LevelController")).autosave_timer = 590;
+			LC.autosave_timer = 590;
 			Assert.DoesNotContain("Saving Game", Run("dt 1", "frames 9"));
 			Assert.Contains("Saving Game", Run("frames 2"));
 			Assert.Equal("0", Print("LevelController.autosave_timer"));
