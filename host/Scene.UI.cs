@@ -143,15 +143,15 @@ customizationTracks: customizationTracks*
 				t.AddComponent<Toggle>();
 				return UIChild(t, "Swatch" + i).AddComponent<Image>();
 			}).ToArray();
-			Group(UIObj("settings_panel"), "QualityGroup", IC.toggle_lowGFX = T("toggle_lowGFX"), IC.toggle_mediumGFX = T("toggle_mediumGFX"), IC.toggle_highGFX = T("toggle_highGFX"));
-			Group(UIObj("settings_panel"), "ResolutionGroup", IC.toggle_lowRES = T("toggle_lowRES"), IC.toggle_mediumRES = T("toggle_mediumRES"), IC.toggle_highRES = T("toggle_highRES"));
-			Group(UIObj("settings_panel"), "SteeringGroup", IC.toggle_tiltSteering = T("toggle_tiltSteering"), IC.toggle_SliderSteering = T("toggle_SliderSteering"));
-			IC.slider_daySpeed = S("slider_daySpeed", 1, 10, 1);
-			IC.slider_cropSpeed = S("slider_cropSpeed", 1, 3, 2);
-			IC.slider_animal_Speed = S("slider_animal_Speed", 1, 3, 2);
-			IC.slider_touchSensitivity = S("slider_touchSensitivity", 0.2f, 3, 1);
-			IC.ThrottleSlider = S("ThrottleSlider", 0, 1, 0.35f);
-			IC.SteeringSlider = S("SteeringSlider", 0, 1, 0.5f);
+			Group(UIObj("settings_panel"), "QualityGroup", IC.toggle_lowGFX = UIToggle("toggle_lowGFX"), IC.toggle_mediumGFX = UIToggle("toggle_mediumGFX"), IC.toggle_highGFX = UIToggle("toggle_highGFX"));
+			Group(UIObj("settings_panel"), "ResolutionGroup", IC.toggle_lowRES = UIToggle("toggle_lowRES"), IC.toggle_mediumRES = UIToggle("toggle_mediumRES"), IC.toggle_highRES = UIToggle("toggle_highRES"));
+			Group(UIObj("settings_panel"), "SteeringGroup", IC.toggle_tiltSteering = UIToggle("toggle_tiltSteering"), IC.toggle_SliderSteering = UIToggle("toggle_SliderSteering"));
+			IC.slider_daySpeed = UISlider("slider_daySpeed", 1, 10, 1);
+			IC.slider_cropSpeed = UISlider("slider_cropSpeed", 1, 3, 2);
+			IC.slider_animal_Speed = UISlider("slider_animal_Speed", 1, 3, 2);
+			IC.slider_touchSensitivity = UISlider("slider_touchSensitivity", 0.2f, 3, 1);
+			IC.ThrottleSlider = UISlider("ThrottleSlider", 0, 1, 0.35f);
+			IC.SteeringSlider = UISlider("SteeringSlider", 0, 1, 0.5f);
 			IC.ThrottleSlider.onValueChanged.AddListener(IC.UpdateThrottle);
 			IC.SteeringSlider.onValueChanged.AddListener(IC.UpdateSteering);
 
@@ -194,7 +194,7 @@ customizationTracks: customizationTracks*
 			return UIChild(row, name).AddComponent<Text>();
 		}
 
-		static Toggle T(string name)
+		static Toggle UIToggle(string name)
 		{
 			uiIsObject[name] = false;
 			return UIObj(name).AddComponent<Toggle>();
@@ -208,7 +208,7 @@ customizationTracks: customizationTracks*
 			}
 		}
 
-		static Slider S(string name, float min, float max, float value)
+		static Slider UISlider(string name, float min, float max, float value)
 		{
 			uiIsObject[name] = false;
 			Slider s = UIObj(name).AddComponent<Slider>();
