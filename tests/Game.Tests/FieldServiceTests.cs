@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Host;
 using UnityEngine;
 using Xunit;
 using CT = FieldController.CropType;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Host;
 using UnityEngine;
 using Xunit;
 
